@@ -1,0 +1,21 @@
+namespace PriviRel.Core.Downloader
+{
+    /// <summary>
+    /// Covers the whole transfer lifecycle; None is the default zero value.
+    /// </summary>
+    public enum FileDownloadStatus
+    {
+        None = 0,
+        Downloading,
+        Completed,
+        Paused,
+        Error,
+        Decompressing,
+        DecompressCompleted,
+        Uploading,
+        UploadCompleted,
+        Compressing,
+        CompressCompleted,
+        AllCompleted
+    }
+}
