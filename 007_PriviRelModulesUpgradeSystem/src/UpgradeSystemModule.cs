@@ -2,6 +2,7 @@ using Prism.Ioc;
 using Prism.Modularity;
 using Prism.Regions;
 using PriviRel.Modules.UpgradeSystem.ViewModels;
+using PriviRel.Modules.UpgradeSystem.Views;
 
 namespace PriviRel.Modules.UpgradeSystem
 {
@@ -44,6 +45,12 @@ namespace PriviRel.Modules.UpgradeSystem
             container.Resolve<UpgradeViewModel>();
 
             UpgradeViewModel.Helper.StartCheckUpdate(false, false);
+        }
+
+        public void RegisterTypes(IContainerRegistry containerRegistry)
+        {
+            containerRegistry.RegisterForNavigation<UpgradeNavigationView>();
+            containerRegistry.RegisterSingleton<UpgradeViewModel>();
         }
     }
 }

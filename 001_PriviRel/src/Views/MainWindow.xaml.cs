@@ -94,7 +94,7 @@ public partial class MainWindow
             // opens upgrade, 4 stores the aspect, 5 saves a scene copy. Other values are ignored.
             case 0x4A:
                 {
-                    VZUtils.COPYDATASTRUCT CopyDataStruct = Marshal.PtrToStructure<COPYDATASTRUCT>(lParam);
+                    PriviRel.Core.ViewModels.UserViewModel.COPYDATASTRUCT CopyDataStruct = Marshal.PtrToStructure<PriviRel.Core.ViewModels.UserViewModel.COPYDATASTRUCT>(lParam);
                     if (CopyDataStruct.Reserved.ToInt64() == 0)
                     {
                         EventAggregator.GetEvent<CloseLoginWindowEvent>().Publish(0);

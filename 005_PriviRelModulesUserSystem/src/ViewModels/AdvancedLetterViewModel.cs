@@ -6,7 +6,6 @@ using PriviRel.Core;
 using PriviRel.Core.Config;
 using PriviRel.Core.ViewModels;
 using PriviRel.Core.Mvvm;
-using PriviRel.Core.Utils;
 using NortaRix.Lib.WPF.Helpers;
 using System.Windows;
 

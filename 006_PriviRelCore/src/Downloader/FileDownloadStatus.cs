@@ -16,6 +16,12 @@ namespace PriviRel.Core.Downloader
         UploadCompleted,
         Compressing,
         CompressCompleted,
-        AllCompleted
+        AllCompleted,
+        DownloadSchedule,
+        DownloadPause,
+        DownloadCancel,
+        DownloadComplated,
+        Imported,
+        Waiting
     }
 }

@@ -54,7 +54,7 @@ namespace PriviRel.Core.Helper
 
                 if (!userHeadImagePath.IsFileExist())
                 {
-                    using (var tempstream = HttpUtil.DoRequestStream(VMLocator.UserViewModel.User.headimgurl, null, "GET"))
+                    using (var tempstream = HttpUtils.DoRequestStream(VMLocator.UserViewModel.User.headimgurl, null, "GET"))
                     {
                         using (var fileStream = new FileStream(userHeadImagePath, FileMode.Create, FileAccess.Write))
                         {

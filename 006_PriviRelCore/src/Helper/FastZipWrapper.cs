@@ -5,6 +5,7 @@ using System.Collections.Generic;
 using System.IO;
 using System.Linq;
 using VZUtils.IO.SevenZip;
+using ProgressEventArgs = VZUtils.IO.SevenZip.ProgressEventArgs;
 
 namespace PriviRel.Core.Helper
 {

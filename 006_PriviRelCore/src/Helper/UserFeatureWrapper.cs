@@ -185,7 +185,7 @@ namespace PriviRel.Core.Helper
 
         /// <summary>
         /// Tries the online service first; a success returns true and updates the cache. If the
-        /// call throws, a valid cached licence for the same uid is used instead. An empty uid fails
+        /// call fails, a valid cached licence for the same uid is used instead. An empty uid fails
         /// at once.
         /// </summary>
         protected async override Task<(bool success, UserFeature feature)> InnerRun()
@@ -197,7 +197,7 @@ namespace PriviRel.Core.Helper
             }
             try
             {
-                feature = await NortaRixAPIHelper.GetUserFeatureAsync(uid);
+                feature = await NortaRixAPIHelper.GetUserFeatureAsync(uid) ?? throw new Exception("获取用户权限失败");
                 Feature = feature;
                 SaveOrUpdateFeature(feature);
                 return (true, feature);

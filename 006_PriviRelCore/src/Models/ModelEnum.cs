@@ -25,6 +25,8 @@ namespace PriviRel.Core.Models
         [System.ComponentModel.Description("体验版")]
         Trial = 2,
         [System.ComponentModel.Description("高级版")]
-        Advanced = 3
+        Advanced = 3,
+        [System.ComponentModel.Description("已过期")]
+        Expired = 4
     }
 }

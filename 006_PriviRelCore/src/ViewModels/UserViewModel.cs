@@ -105,7 +105,7 @@ namespace PriviRel.Core.ViewModels
                     string appDataPath = Path.Combine(FilePaths.ThreeDAppDataFoldPath, Path.GetFileName(VMLocator.UserViewModel.User.headimgurl));
                     if (!FileUtil.IsFileExist(appDataPath))
                     {
-                        using (Stream inputStream = HttpUtil.DoRequestStream(VMLocator.UserViewModel.User.headimgurl))
+                        using (Stream inputStream = HttpUtils.DoRequestStream(VMLocator.UserViewModel.User.headimgurl, null, "GET"))
                         {
                             using (FileStream fileStream = new FileStream(appDataPath, FileMode.Create, FileAccess.Write))
                             {

@@ -5,8 +5,8 @@ using Prism.Ioc;
 using Prism.Regions;
 using Prism.Services.Dialogs;
 using NortaRix.FileDownloader;
-using NortaRix.FileDownloader.Utils;
 using NortaRix.Lib.WPF.Helpers;
+using PriviRel.Core.Helper;
 using PriviRel.Core.Mvvm;
 using PriviRel.Core.ViewModels;
 using PriviRel.Core.Views;
@@ -190,7 +190,7 @@ namespace PriviRel.Modules.UpgradeSystem.ViewModels
                 #endregion
 
                 #region 构造返回的数据体
-                string ret = HttpUtil.DoRequest(VMLocator.ConfigViewModel.UpgradeAPIUrl + "/upgrade_version?" + HttpUtil.UrlEncode(queryDict), null);
+                string ret = HttpUtils.DoRequest(VMLocator.ConfigViewModel.UpgradeAPIUrl + "/upgrade_version?" + HttpUtil.UrlEncode(queryDict), null, "GET");
 
                 if (string.IsNullOrEmpty(ret))
                 {

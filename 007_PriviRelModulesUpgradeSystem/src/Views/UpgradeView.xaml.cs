@@ -1,5 +1,4 @@
 using Prism.Services.Dialogs;
-using NortaRix.Lib.Services;
 using System;
 using System.Windows;
 using System.Windows.Controls;
