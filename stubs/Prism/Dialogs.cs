@@ -3,7 +3,6 @@ using System;
 using System.Collections.Generic;
 using System.ComponentModel;
 using System.Windows;
-using System.Windows.Data;
 using Prism.Ioc;
 
 namespace Prism.Services.Dialogs

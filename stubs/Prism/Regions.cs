@@ -98,19 +98,20 @@ namespace Prism.Regions
         {
             if (index < from.Length)
             {
+                Action<bool> next = ok =>
+                {
+                    if (ok)
+                    {
+                        NavigateFrom(from, index + 1, view, context);
+                    }
+                };
                 if (ViewModelOf(from[index]) is IConfirmNavigationRequest confirm)
                 {
-                    confirm.ConfirmNavigationRequest(context, ok =>
-                    {
-                        if (ok)
-                        {
-                            NavigateFrom(from, index + 1, view, context);
-                        }
-                    });
+                    confirm.ConfirmNavigationRequest(context, next);
                 }
                 else
                 {
-                    NavigateFrom(from, index + 1, view, context);
+                    next(true);
                 }
                 return;
             }

@@ -29,6 +29,7 @@ namespace PriviRel.Tests
         {
             HttpUtils.Version ??= new Version(24, 5, 1, 0);
             VMLocator.EventAggregator ??= events;
+            // downloads start only for a signed-in user
             VMLocator.UserViewModel.IsLogin = true;
             events.GetEvent<SceneAddEvent>().Subscribe(added.Add);
         }
@@ -47,6 +48,7 @@ namespace PriviRel.Tests
 
         static async Task<Material> Fetch(string id) => (await NortaRixAPIHelper.GetMaterialItemListAsync("1", 0)).List.Single(m => m.Id == id);
 
+        // the view model follows only the materials on its page
         async Task<(MaterialViewModel, Material)> Show(string id)
         {
             var vm = new MaterialViewModel(null, null, events, null);

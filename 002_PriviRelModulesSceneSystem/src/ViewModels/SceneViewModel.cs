@@ -101,9 +101,7 @@ namespace PriviRel.Modules.SceneSystem.ViewModels
         {
             base.OnNavigatedTo(navigationContext);
             UpdateLocalSceneList();
-            // Page 0 skips a negative count, (0-1)*20 = -20, which Skip treats as 0, so the first
-            // page loads but no page number gets selected.
-            GoToPage(0);
+            GoToPage(1);
         }
 
         /// <summary>
