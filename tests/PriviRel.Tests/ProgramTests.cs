@@ -30,6 +30,7 @@ namespace PriviRel.Tests
         {
             string cfg = Path.Combine(AppContext.BaseDirectory, "Version.cfg");
             var material = NortaRixAPIHelper.MaterialVersion;
+            Directory.CreateDirectory(FilePaths.ThreeDAppDataFoldPath); // as App.OnStartup does
             if (text != null)
             {
                 File.WriteAllText(cfg, text);

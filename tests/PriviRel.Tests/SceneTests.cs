@@ -1,7 +1,6 @@
 using System;
 using System.IO;
 using System.Linq;
-using System.Threading;
 using Prism.Events;
 using Prism.Regions;
 using Prism.Services.Dialogs;
@@ -20,15 +19,11 @@ namespace PriviRel.Tests
     /// </summary>
     public class SceneTests
     {
-        readonly EventAggregator events;
+        readonly EventAggregator events = new EventAggregator();
         readonly SceneViewModel vm;
 
         public SceneTests()
         {
-            // UIThread subscriptions run inline without a captured context
-            Console.Error.WriteLine("CTX " + SynchronizationContext.Current);
-            SynchronizationContext.SetSynchronizationContext(null);
-            events = new EventAggregator();
             File.Delete(FilePaths.ThreeDInportConfigFilePath);
             foreach (var f in Directory.GetFiles(FilePaths.ThreeDImportPaksFoldPath))
             {
