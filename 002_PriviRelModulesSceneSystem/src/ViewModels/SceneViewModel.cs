@@ -258,9 +258,9 @@ namespace PriviRel.Modules.SceneSystem.ViewModels
             {
                 if (result.Result == ButtonResult.OK)
                 {
-                    // Scene.Image was changed by the dialog; raising ImagePath refreshes the tile
+                    // Scene.Image was changed by the dialog; raising Image refreshes the tile
                     // preview.
-                    arg.RaiseProperty("ImagePath");
+                    arg.RaiseProperty("Image");
                 }
             });
         });
