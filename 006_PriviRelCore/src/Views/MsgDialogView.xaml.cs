@@ -7,9 +7,6 @@ namespace PriviRel.Core.Views
     /// </summary>
     public partial class MsgDialogView : UserControl
     {
-        /// <summary>
-        /// The XAML declares no content, so the view's layout comes from elsewhere.
-        /// </summary>
         public MsgDialogView()
         {
             InitializeComponent();
