@@ -30,12 +30,11 @@ public partial class App : PrismApplication
 {
     /// <summary>
     /// Hooks the three crash handlers, creates the app data folder, forces TLS 1.2, enforces a
-    /// single instance, then starts periodic bug reporting. base.OnStartup runs first, so Prism
-    /// bootstrapping happens before the handlers are attached.
+    /// single instance, then starts periodic bug reporting. base.OnStartup (Prism bootstrapping)
+    /// runs last, so a second instance never shows its shell or loads the modules.
     /// </summary>
     protected override void OnStartup(StartupEventArgs e)
     {
-        base.OnStartup(e);
         //捕获线程异常
         DispatcherUnhandledException += App_DispatcherUnhandledException;
         // Unobserved task faults arrive on the finalizer thread, so this handler can fire long
@@ -66,6 +65,7 @@ public partial class App : PrismApplication
 
         AppDomain.CurrentDomain.AssemblyResolve += Resolver;
         ReportBugInterval();
+        base.OnStartup(e);
     }
 
     /// <summary>
