@@ -136,6 +136,11 @@ namespace PriviRel.Tests
             var all = pages[0].List.Concat(pages[1].List).ToList();
             Assert.Contains(all, m => m.FreeTrial == 1);
             Assert.All(all, m => Assert.Equal(m.FreeTrial == 1, Scene.FreeTrialIDList.Contains(m.Id)));
+
+            // an album picked on page 2 opens at its own page 1
+            var own = await NortaRixAPIHelper.GetMaterialItemListAsync(vm.Albums[1].Id, 0, 1, 20, 2);
+            vm.SelectedAlbum = vm.Albums[1];
+            await Until(() => vm.PageNum.Num == 1 && vm.Materials.Select(m => m.Id).SequenceEqual(own.List.Select(m => m.Id)));
         }
     }
 }

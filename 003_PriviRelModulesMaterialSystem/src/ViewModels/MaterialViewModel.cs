@@ -72,9 +72,8 @@ namespace PriviRel.Modules.MaterialSystem.ViewModels
                 {
                     if (value != null && init)
                     {
-                        // A new album starts from page 0 and relies on updatePageNum to select the
-                        // matching PageNum entry if the server returns one.
-                        GoToPageAsync(0, true);
+                        // A new album starts from page 1, and updatePageNum selects that entry.
+                        GoToPageAsync(1, true);
                     }
                 }
             }
