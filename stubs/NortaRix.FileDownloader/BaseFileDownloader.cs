@@ -18,8 +18,6 @@ namespace NortaRix.FileDownloader
     {
         public long Received { get; set; }
 
-        public long Total { get; set; }
-
         public int Precent { get; set; }
     }
 
@@ -36,9 +34,9 @@ namespace NortaRix.FileDownloader
             LocalPath = localPath;
         }
 
-        public string Uri { get; }
+        protected string Uri { get; }
 
-        public string LocalPath { get; }
+        protected string LocalPath { get; }
 
         public int RetryCount { get; set; } = 3;
 
@@ -95,7 +93,7 @@ namespace NortaRix.FileDownloader
             if (precent != lastPrecent)
             {
                 lastPrecent = precent;
-                OnProgress2?.Invoke(this, new DownloadProgressEventArgs { Received = received, Total = total, Precent = precent });
+                OnProgress2?.Invoke(this, new DownloadProgressEventArgs { Received = received, Precent = precent });
             }
         }
 

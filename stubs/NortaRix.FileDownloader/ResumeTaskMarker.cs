@@ -23,7 +23,7 @@ namespace NortaRix.FileDownloader
             }
         }
 
-        public void SaveTo(string path)
+        internal void SaveTo(string path)
         {
             File.WriteAllText(path, JsonSerializer.Serialize(this));
         }

@@ -5,17 +5,14 @@ namespace NortaRix
 {
     public struct DONGLE_INFO
     {
-        public byte[] HID;
-        public byte[] PID;
-
         public string HIDString()
         {
-            return HID == null ? "" : Convert.ToHexString(HID);
+            return "";
         }
 
         public string PIDString()
         {
-            return PID == null ? "" : Convert.ToHexString(PID);
+            return "";
         }
     }
 

@@ -9,16 +9,13 @@ namespace Prism.Services.Dialogs
 {
     public enum ButtonResult
     {
-        None = 0,
-        OK = 1,
-        Cancel = 2
+        None,
+        OK,
+        Cancel
     }
 
     public interface IDialogParameters
     {
-        void Add(string key, object value);
-
-        T GetValue<T>(string key);
     }
 
     public class DialogParameters : IDialogParameters
@@ -46,16 +43,12 @@ namespace Prism.Services.Dialogs
 
     public class DialogResult : IDialogResult
     {
-        public DialogResult()
-        {
-        }
-
         public DialogResult(ButtonResult result)
         {
             Result = result;
         }
 
-        public ButtonResult Result { get; private set; }
+        public ButtonResult Result { get; }
     }
 
     public interface IDialogAware
@@ -96,23 +89,16 @@ namespace Prism.Services.Dialogs
 
     public interface IDialogService
     {
-        void Show(string name, IDialogParameters parameters = null, Action<IDialogResult> callback = null);
+        void Show(string name);
 
         void ShowDialog(string name, IDialogParameters parameters = null, Action<IDialogResult> callback = null);
     }
 
-    public class DialogService : IDialogService
+    internal class DialogService : IDialogService
     {
-        private readonly IContainerExtension container;
-
-        public DialogService(IContainerExtension container)
+        public void Show(string name)
         {
-            this.container = container;
-        }
-
-        public void Show(string name, IDialogParameters parameters = null, Action<IDialogResult> callback = null)
-        {
-            Open(name, parameters, callback).Show();
+            Open(name, null, null).Show();
         }
 
         public void ShowDialog(string name, IDialogParameters parameters = null, Action<IDialogResult> callback = null)
@@ -125,7 +111,7 @@ namespace Prism.Services.Dialogs
         /// </summary>
         private Window Open(string name, IDialogParameters parameters, Action<IDialogResult> callback)
         {
-            var view = (FrameworkElement)container.Resolve(typeof(object), name);
+            var view = (FrameworkElement)ContainerLocator.Container.Resolve(typeof(object), name);
             var viewModel = (IDialogAware)view.DataContext;
             var window = new Window
             {
@@ -148,7 +134,7 @@ namespace Prism.Services.Dialogs
             {
                 viewModel.RequestClose -= requestClose;
                 viewModel.OnDialogClosed();
-                callback?.Invoke(result ?? new DialogResult());
+                callback?.Invoke(result ?? new DialogResult(ButtonResult.None));
             };
             viewModel.OnDialogOpened(parameters ?? new DialogParameters());
             return window;

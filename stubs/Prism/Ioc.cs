@@ -7,8 +7,6 @@ namespace Prism.Ioc
     public interface IContainerProvider
     {
         T Resolve<T>();
-
-        object Resolve(Type type, string name = null);
     }
 
     public interface IContainerRegistry
@@ -26,7 +24,7 @@ namespace Prism.Ioc
 
     internal static class ContainerLocator
     {
-        internal static IContainerExtension Container;
+        internal static Prism.Unity.UnityContainerExtension Container;
     }
 }
 
@@ -34,22 +32,21 @@ namespace Prism.Unity
 {
     using Prism.Ioc;
 
-    public class UnityContainerExtension : IContainerExtension
+    internal class UnityContainerExtension : IContainerExtension
     {
         internal IUnityContainer Instance { get; } = new UnityContainer();
 
         public UnityContainerExtension()
         {
             Instance.RegisterInstance<IContainerExtension>(this);
-            Instance.RegisterInstance<IContainerProvider>(this);
         }
 
         public T Resolve<T>()
         {
-            return (T)Resolve(typeof(T));
+            return Instance.Resolve<T>();
         }
 
-        public object Resolve(Type type, string name = null)
+        internal object Resolve(Type type, string name = null)
         {
             return Instance.Resolve(type, name);
         }

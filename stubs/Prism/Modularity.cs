@@ -29,7 +29,7 @@ namespace Prism.Modularity
         /// <summary>
         /// In catalog order, each module is made by the container, registers its types, then is initialized.
         /// </summary>
-        internal void Load(IContainerExtension container)
+        internal void Load(Prism.Unity.UnityContainerExtension container)
         {
             foreach (Type type in modules)
             {

@@ -34,7 +34,7 @@ namespace Prism.Unity
             RegisterTypes(container);
             var moduleCatalog = new ModuleCatalog();
             ConfigureModuleCatalog(moduleCatalog);
-            var regionAdapterMappings = new RegionAdapterMappings(container);
+            var regionAdapterMappings = new RegionAdapterMappings();
             ConfigureRegionAdapterMappings(regionAdapterMappings);
             container.Instance.RegisterInstance(regionAdapterMappings);
             MainWindow = CreateShell();

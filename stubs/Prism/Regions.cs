@@ -37,15 +37,9 @@ namespace Prism.Regions
 
     public interface IRegion
     {
-        string Name { get; set; }
-
         ObservableCollection<object> Views { get; }
 
-        ObservableCollection<object> ActiveViews { get; }
-
         void Add(object view, string viewName);
-
-        void Activate(object view);
 
         void Deactivate(object view);
 
@@ -56,11 +50,9 @@ namespace Prism.Regions
     {
         private readonly Dictionary<string, object> namedViews = new Dictionary<string, object>();
 
-        public string Name { get; set; }
-
         public ObservableCollection<object> Views { get; } = new ObservableCollection<object>();
 
-        public virtual ObservableCollection<object> ActiveViews { get; } = new ObservableCollection<object>();
+        internal virtual ObservableCollection<object> ActiveViews { get; } = new ObservableCollection<object>();
 
         public void Add(object view, string viewName)
         {
@@ -68,7 +60,7 @@ namespace Prism.Regions
             Views.Add(view);
         }
 
-        public virtual void Activate(object view)
+        internal virtual void Activate(object view)
         {
             if (!ActiveViews.Contains(view))
             {
@@ -76,7 +68,7 @@ namespace Prism.Regions
             }
         }
 
-        public virtual void Deactivate(object view)
+        public void Deactivate(object view)
         {
             ActiveViews.Remove(view);
         }
@@ -129,9 +121,9 @@ namespace Prism.Regions
         }
     }
 
-    public class SingleActiveRegion : Region
+    internal class SingleActiveRegion : Region
     {
-        public override void Activate(object view)
+        internal override void Activate(object view)
         {
             foreach (object active in ActiveViews.Where(v => v != view).ToArray())
             {
@@ -143,7 +135,7 @@ namespace Prism.Regions
 
     public class AllActiveRegion : Region
     {
-        public override ObservableCollection<object> ActiveViews => Views;
+        internal override ObservableCollection<object> ActiveViews => Views;
     }
 
     public interface IRegionManager
@@ -161,12 +153,6 @@ namespace Prism.Regions
             "RegionName", typeof(string), typeof(RegionManager), new PropertyMetadata(null, OnRegionNameChanged));
 
         private readonly List<(string Region, string View)> registry = new List<(string, string)>();
-        private readonly IContainerExtension container;
-
-        public RegionManager(IContainerExtension container)
-        {
-            this.container = container;
-        }
 
         public Dictionary<string, IRegion> Regions { get; } = new Dictionary<string, IRegion>();
 
@@ -183,9 +169,10 @@ namespace Prism.Regions
         private static void OnRegionNameChanged(DependencyObject d, DependencyPropertyChangedEventArgs e)
         {
             var manager = (RegionManager)ContainerLocator.Container.Resolve<IRegionManager>();
-            IRegion region = ContainerLocator.Container.Resolve<RegionAdapterMappings>().GetMapping(d.GetType()).Initialize(d, (string)e.NewValue);
-            manager.Regions[region.Name] = region;
-            foreach (var entry in manager.registry.Where(r => r.Region == region.Name))
+            string name = (string)e.NewValue;
+            IRegion region = ContainerLocator.Container.Resolve<RegionAdapterMappings>().GetMapping(d.GetType()).Initialize(d);
+            manager.Regions[name] = region;
+            foreach (var entry in manager.registry.Where(r => r.Region == name))
             {
                 manager.AddView(region, entry.View);
             }
@@ -210,7 +197,7 @@ namespace Prism.Regions
 
         private void AddView(IRegion region, string viewName)
         {
-            region.Add(container.Resolve(typeof(object), viewName), viewName);
+            region.Add(ContainerLocator.Container.Resolve(typeof(object), viewName), viewName);
         }
     }
 
@@ -224,7 +211,7 @@ namespace Prism.Regions
 
     public interface IRegionAdapter
     {
-        IRegion Initialize(object regionTarget, string regionName);
+        IRegion Initialize(object regionTarget);
     }
 
     public abstract class RegionAdapterBase<T> : IRegionAdapter where T : class
@@ -233,10 +220,9 @@ namespace Prism.Regions
         {
         }
 
-        public IRegion Initialize(object regionTarget, string regionName)
+        public IRegion Initialize(object regionTarget)
         {
             IRegion region = CreateRegion();
-            region.Name = regionName;
             Adapt(region, (T)regionTarget);
             return region;
         }
@@ -249,14 +235,15 @@ namespace Prism.Regions
     /// <summary>
     /// The ContentControl shows its one active view; a view added while none is active becomes active.
     /// </summary>
-    public class ContentControlRegionAdapter : RegionAdapterBase<ContentControl>
+    internal class ContentControlRegionAdapter : RegionAdapterBase<ContentControl>
     {
         public ContentControlRegionAdapter(IRegionBehaviorFactory regionBehaviorFactory) : base(regionBehaviorFactory)
         {
         }
 
-        protected override void Adapt(IRegion region, ContentControl regionTarget)
+        protected override void Adapt(IRegion target, ContentControl regionTarget)
         {
+            var region = (Region)target;
             region.ActiveViews.CollectionChanged += (s, e) => regionTarget.Content = region.ActiveViews.FirstOrDefault();
             region.Views.CollectionChanged += (s, e) =>
             {
@@ -276,16 +263,10 @@ namespace Prism.Regions
     public class RegionAdapterMappings
     {
         private readonly Dictionary<Type, IRegionAdapter> mappings = new Dictionary<Type, IRegionAdapter>();
-        private readonly IContainerExtension container;
-
-        public RegionAdapterMappings(IContainerExtension container)
-        {
-            this.container = container;
-        }
 
         public void RegisterMapping<TControl, TAdapter>() where TAdapter : IRegionAdapter
         {
-            mappings[typeof(TControl)] = container.Resolve<TAdapter>();
+            mappings[typeof(TControl)] = ContainerLocator.Container.Resolve<TAdapter>();
         }
 
         /// <summary>

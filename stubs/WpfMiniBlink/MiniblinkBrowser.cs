@@ -10,10 +10,8 @@ namespace WpfMiniBlink
 {
     public class MiniblinkBrowser : ContentControl
     {
-        /// <summary>
-        /// The functions page scripts may call, by name.
-        /// </summary>
-        public Dictionary<string, NetFunc> NetFuncs { get; } = new Dictionary<string, NetFunc>();
+        // The functions page scripts may call, by name.
+        private readonly Dictionary<string, NetFunc> netFuncs = new Dictionary<string, NetFunc>();
 
         public string DocumentTitle { get; private set; }
 
@@ -25,7 +23,7 @@ namespace WpfMiniBlink
 
         public void BindNetFunc(NetFunc func)
         {
-            NetFuncs[func.Name] = func;
+            netFuncs[func.Name] = func;
         }
 
         /// <summary>

@@ -5,7 +5,7 @@ namespace Miniblink
 {
     public class NetFuncContext
     {
-        public object[] Parameters { get; set; }
+        internal object[] Parameters { get; set; }
     }
 
     public class NetFunc
@@ -16,9 +16,9 @@ namespace Miniblink
             Func = func;
         }
 
-        public string Name { get; }
+        internal string Name { get; }
 
-        public Func<NetFuncContext, object> Func { get; }
+        internal Func<NetFuncContext, object> Func { get; }
     }
 
     [AttributeUsage(AttributeTargets.Method)]

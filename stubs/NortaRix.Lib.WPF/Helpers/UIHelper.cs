@@ -59,11 +59,11 @@ namespace NortaRix.Lib.WPF.Helpers
             logger?.LogInfo(msg, title);
             if (context != null)
             {
-                BeginInvokeOnUI(() => Toast(msg, string.IsNullOrEmpty(title) ? appName : title, seconds, owner, width, height));
+                BeginInvokeOnUI(() => Toast(msg, string.IsNullOrEmpty(title) ? appName : title, seconds, width, height));
             }
         }
 
-        private static void Toast(string msg, string title, int seconds, object owner, double width, double height)
+        private static void Toast(string msg, string title, int seconds, double width, double height)
         {
             var win = new Window
             {
@@ -76,8 +76,7 @@ namespace NortaRix.Lib.WPF.Helpers
                 ShowActivated = false,
                 WindowStyle = WindowStyle.None,
                 ResizeMode = ResizeMode.NoResize,
-                Owner = owner as Window,
-                WindowStartupLocation = owner is Window ? WindowStartupLocation.CenterOwner : WindowStartupLocation.CenterScreen
+                WindowStartupLocation = WindowStartupLocation.CenterScreen
             };
             var timer = new DispatcherTimer { Interval = TimeSpan.FromSeconds(seconds) };
             timer.Tick += (s, e) =>

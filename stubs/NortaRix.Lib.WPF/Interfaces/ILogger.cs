@@ -5,10 +5,10 @@ namespace NortaRix.Lib.WPF.Interfaces
 {
     public interface ILogger
     {
-        void LogFatal(Exception ex, string title = "");
+        void LogFatal(Exception ex, string title);
 
-        void LogFatal(string error, string title = "");
+        void LogFatal(string error, string title);
 
-        void LogInfo(string info, string title = "");
+        void LogInfo(string info, string title);
     }
 }

@@ -11,26 +11,11 @@ namespace VZUtils.IO.SevenZip
     {
         public ProgressEventArgs(byte percentDone, byte percentDelta)
         {
-            PercentDone = percentDone;
-            PercentDelta = percentDelta;
         }
-
-        public byte PercentDone { get; }
-        public byte PercentDelta { get; }
     }
 
     public class FileOverwriteEventArgs : EventArgs
     {
-        public FileOverwriteEventArgs(string fileName)
-        {
-            FileName = fileName;
-        }
-
-        public string FileName { get; }
-        /// <summary>
-        /// Set by a handler to keep the existing file.
-        /// </summary>
-        public bool Cancel { get; set; }
     }
 
     /// <summary>
@@ -59,12 +44,9 @@ namespace VZUtils.IO.SevenZip
                 var options = new ExtractionOptions { ExtractFullPath = true, Overwrite = true };
                 foreach (var entry in entries)
                 {
-                    var target = Path.Combine(folder, entry.Key);
-                    var exists = new FileOverwriteEventArgs(target);
-                    if (File.Exists(target))
-                        FileExists?.Invoke(this, exists);
-                    if (!exists.Cancel)
-                        entry.WriteToDirectory(folder, options);
+                    if (File.Exists(Path.Combine(folder, entry.Key)))
+                        FileExists?.Invoke(this, new FileOverwriteEventArgs());
+                    entry.WriteToDirectory(folder, options);
                     done += entry.Size;
                     var now = (byte)(total > 0 ? done * 100 / total : 100);
                     Extracting?.Invoke(this, new ProgressEventArgs(now, (byte)(now - percent)));
