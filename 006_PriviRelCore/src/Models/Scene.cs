@@ -344,7 +344,7 @@ namespace PriviRel.Core.Models
             {
                 //新的场景信息添加
                 config.ThreeDImportSceneList.Add(this);
-                config.CurrentId = config.ThreeDImportSceneList.Count - 1;
+                config.CurrentId = index = config.ThreeDImportSceneList.Count - 1;
                 config.OpenLevelName = LevelName;
             }
             config.Save();
