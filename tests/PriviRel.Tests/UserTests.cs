@@ -39,7 +39,7 @@ namespace PriviRel.Tests
 
         [Theory]
         [InlineData(null, "u-refused", 1, FeatureVersionType.Free, "免费版")]
-        [InlineData("u-valid", "u-valid", 1, FeatureVersionType.Advanced, "高级版")]
+        [InlineData("u-valid", "u-valid", 1, FeatureVersionType.Advanced, "高级版（2030-01-01到期）")]
         [InlineData("u-expired", "u-expired", -1, FeatureVersionType.Free, "免费版")]
         [InlineData("u-other", "u-mine", 1, FeatureVersionType.Free, "免费版")]
         public async Task RefusedOnlineCheckFallsBackToValidCacheElseFree(string cachedUid, string uid, int days, FeatureVersionType type, string tip)
@@ -51,7 +51,8 @@ namespace PriviRel.Tests
                     uid = cachedUid,
                     versionType = 3,
                     currentTime = DateTime.Now.ToTimeStampSecond(),
-                    expireTime = DateTime.Now.AddDays(days).ToTimeStampSecond()
+                    expireTime = DateTime.Now.AddDays(days).ToTimeStampSecond(),
+                    versionExpireTime = "2030-01-01"
                 });
             }
             var vm = Shared;

@@ -268,7 +268,7 @@ namespace PriviRel.Core.ViewModels
                 }
             }
             USBDog = usb;
-            this.UserFeature = new UserFeature() { versionType = type, uid = dogId };
+            this.UserFeature = new UserFeature() { versionType = type, uid = dogId, versionExpireTime = ufs.FirstOrDefault(u => u.versionType == type)?.versionExpireTime };
         }
     }
 }
