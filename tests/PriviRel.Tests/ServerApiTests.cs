@@ -1,12 +1,9 @@
 using System;
 using System.Collections.Generic;
 using System.Configuration;
-using System.IO;
 using System.Linq;
-using System.Runtime.CompilerServices;
 using System.Threading.Tasks;
 using PriviRel.Core.API;
-using PriviRel.Core.Constants;
 using PriviRel.Core.Helper;
 using PriviRel.Core.Models;
 using Xunit;
@@ -78,20 +75,12 @@ namespace PriviRel.Tests
         }
 
         [Fact]
-        public async Task LicenceIsRefusedAndConfigIsKept()
+        public async Task LicenceIsRefusedAndConfigIsServed()
         {
             Assert.Null(await NortaRixAPIHelper.GetUserFeatureAsync("u1"));
 
             var config = await NortaRixAPIHelper.GetConfigAsync();
             Assert.Equal("true", (string)config["enable_advanced_letter"]);
-            // RemoteConfig fetches it once and keeps a copy for a start without the network
-            Directory.CreateDirectory(FilePaths.ThreeDAppDataFoldPath);
-            RuntimeHelpers.RunClassConstructor(typeof(RemoteConfig).TypeHandle);
-            for (int i = 0; i < 50 && !File.Exists(FilePaths.RemoteConfigFilePath); i++)
-            {
-                await Task.Delay(100);
-            }
-            Assert.Equal(config.ToString(), File.ReadAllText(FilePaths.RemoteConfigFilePath));
         }
 
         [Fact]

@@ -2,6 +2,7 @@ using System;
 using System.IO;
 using System.Threading.Tasks;
 using Prism.Events;
+using Prism.Services.Dialogs;
 using PriviRel.Core.Config;
 using PriviRel.Core.Constants;
 using PriviRel.Core.Event;
@@ -89,6 +90,39 @@ namespace PriviRel.Tests
             new ModuleUserViewModel(null, null, vm.EventAggregator, null);
             Assert.False(vm.IsLogin);
             Assert.Null(vm.User);
+        }
+
+        class DialogRecorder : IDialogService
+        {
+            public string Shown;
+            public void Show(string name) => Shown = name;
+            public void ShowDialog(string name, IDialogParameters parameters = null, Action<IDialogResult> callback = null) => Shown = name;
+        }
+
+        // The server stand-in's config enables the letter: it opens once the config has loaded, the
+        // config is kept for a start without the network, and a letter already seen stays closed.
+        [Fact]
+        public async Task LetterOpensOnceTheRemoteConfigLoadsUntilSeen()
+        {
+            // as the program has them when the user view loads
+            HttpUtils.Version ??= new Version(24, 5, 1, 0);
+            Directory.CreateDirectory(FilePaths.ThreeDAppDataFoldPath);
+            var dialogs = new DialogRecorder();
+            var module = new ModuleUserViewModel(null, dialogs, null, null);
+            Assert.True(new LetterConfig().Save());
+            module.LoadedCommand.Execute();
+            for (int i = 0; i < 100 && dialogs.Shown == null; i++)
+            {
+                await Task.Delay(100);
+            }
+            Assert.Equal("AdvancedLetterView", dialogs.Shown);
+            Assert.Contains("\"enable_advanced_letter\": \"true\"", File.ReadAllText(FilePaths.RemoteConfigFilePath));
+
+            dialogs.Shown = null;
+            Assert.True(new LetterConfig { DisableAdvancedLetter = true }.Save());
+            module.LoadedCommand.Execute();
+            await Task.Delay(1500);
+            Assert.Null(dialogs.Shown);
         }
 
         [Fact]

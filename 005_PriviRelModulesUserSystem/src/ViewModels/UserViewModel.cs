@@ -76,6 +76,7 @@ namespace PriviRel.Modules.UserSystem.ViewModels
             // The short delay lets the main window finish loading before the letter dialog
             // appears.
             await Task.Delay(500);
+            await RemoteConfig.Initialized;
             // The letter is shown only when the remote switch is on and the user has not seen it
             // yet.
             if (!LetterConfig.Load().DisableAdvancedLetter && RemoteConfig.ENABLE_ADVANCED_LETTER)

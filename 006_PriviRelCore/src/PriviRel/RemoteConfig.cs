@@ -5,6 +5,7 @@ using System;
 using System.Collections.Generic;
 using System.IO;
 using System.Runtime.InteropServices.ComTypes;
+using System.Threading.Tasks;
 using VZUtils;
 
 namespace PriviRel
@@ -19,14 +20,15 @@ namespace PriviRel
         private static bool initiliazation = false;
         private static JObject jObject = null;
         /// <summary>
-        /// Init is async void, so the constructor returns before the remote fetch ends; properties
-        /// read before then see a null jObject and keep their defaults.
+        /// Starts the fetch and returns at once; await Initialized before reading a property that
+        /// must see the fetched or saved config.
         /// </summary>
         static RemoteConfig()
         {
-            Init();
+            Initialized = Init();
         }
-        private async static void Init()
+        public static Task Initialized { get; }
+        private async static Task Init()
         {
             if (initiliazation)
             {
