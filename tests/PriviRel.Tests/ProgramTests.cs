@@ -9,6 +9,7 @@ using System;
 using System.Diagnostics;
 using System.IO;
 using System.Linq;
+using System.Net;
 using System.Text.RegularExpressions;
 using Xunit;
 
@@ -83,6 +84,30 @@ namespace PriviRel.Tests
             appender.ActivateOptions();
             appender.Close();
             Assert.Equal(new[] { "current.txt", "old.log", "recent.txt" }, Directory.GetFiles(dir).Select(Path.GetFileName).OrderBy(n => n));
+        }
+
+        // A crash folder with a runtime-xml goes to the report service (the server stand-in, reached
+        // as the proxy) and is removed once it answers isok; a folder without one stays.
+        [Fact]
+        public void CrashFoldersWithRuntimeXmlAreUploadedAndRemoved()
+        {
+            var crashes = Path.Combine(Environment.GetFolderPath(Environment.SpecialFolder.LocalApplicationData), "PriviRel", "Saved", "Crashes");
+            var sent = Directory.CreateDirectory(Path.Combine(crashes, "sent")).FullName;
+            var kept = Directory.CreateDirectory(Path.Combine(crashes, "kept")).FullName;
+            File.WriteAllText(Path.Combine(sent, "CrashContext.runtime-xml"), "<Context><CommandLine>-uid=42 -ProjectVersion=24.9.2.0</CommandLine></Context>");
+            File.WriteAllText(Path.Combine(kept, "crash.log"), "no runtime-xml");
+            var proxy = WebRequest.DefaultWebProxy;
+            WebRequest.DefaultWebProxy = new WebProxy("http://127.0.0.1:5199");
+            try
+            {
+                BugReporter.Report();
+            }
+            finally
+            {
+                WebRequest.DefaultWebProxy = proxy;
+            }
+            Assert.False(Directory.Exists(sent));
+            Assert.True(Directory.Exists(kept));
         }
     }
 }
