@@ -30,11 +30,12 @@ public partial class App : PrismApplication
 {
     /// <summary>
     /// Hooks the three crash handlers, creates the app data folder, forces TLS 1.2, enforces a
-    /// single instance, then starts periodic bug reporting. base.OnStartup (Prism bootstrapping)
-    /// runs last, so a second instance never shows its shell or loads the modules.
+    /// single instance, then starts periodic bug reporting. base.OnStartup runs first, so Prism
+    /// bootstrapping happens before the handlers are attached.
     /// </summary>
     protected override void OnStartup(StartupEventArgs e)
     {
+        base.OnStartup(e);
         //捕获线程异常
         DispatcherUnhandledException += App_DispatcherUnhandledException;
         // Unobserved task faults arrive on the finalizer thread, so this handler can fire long
@@ -65,7 +66,6 @@ public partial class App : PrismApplication
 
         AppDomain.CurrentDomain.AssemblyResolve += Resolver;
         ReportBugInterval();
-        base.OnStartup(e);
     }
 
     /// <summary>

@@ -3,9 +3,15 @@
 #include <string.h>
 
 #ifdef _WIN32
+#include <direct.h>
 #define API __declspec(dllexport)
+#define MKDIR(p) _mkdir(p)
+#define IS_SEP(c) ((c) == '/' || (c) == '\\')
 #else
+#include <sys/stat.h>
 #define API __attribute__((visibility("default")))
+#define MKDIR(p) mkdir(p, 0777)
+#define IS_SEP(c) ((c) == '/')
 #endif
 
 typedef unsigned short wchar16;
@@ -56,10 +62,24 @@ static void record(const char *call, int key, const wchar16 *a, const wchar16 *b
     fclose(f);
 }
 
+/* the program may start the SDK before its app-data folder exists, so the staging file's folders are made here */
+static void makeFolders(void)
+{
+    for (char *p = staging + 1; *p; p++)
+        if (IS_SEP(*p))
+        {
+            char c = *p;
+            *p = 0;
+            MKDIR(staging);
+            *p = c;
+        }
+}
+
 API int StartSensors(SensorsInitInfo info)
 {
     if (info.strStagingFilePath)
         snprintf(staging, sizeof staging, "%s", info.strStagingFilePath);
+    makeFolders();
     record("StartSensors", 0, NULL, NULL, info.bFistInstall);
     return 1;
 }
