@@ -27,7 +27,6 @@ namespace PriviRel.Tests
 
         public MaterialTests()
         {
-            HttpUtils.Version ??= new Version(24, 5, 1, 0);
             VMLocator.EventAggregator ??= events;
             // downloads start only for a signed-in user
             VMLocator.UserViewModel.IsLogin = true;
@@ -35,16 +34,6 @@ namespace PriviRel.Tests
         }
 
         public void Dispose() => VMLocator.UserViewModel.IsLogin = false;
-
-        static async Task Until(Func<bool> done)
-        {
-            for (int i = 0; i < 200; i++)
-            {
-                try { if (done()) return; } catch { }
-                await Task.Delay(50);
-            }
-            Assert.Fail("timed out");
-        }
 
         static async Task<Material> Fetch(string id) => (await NortaRixAPIHelper.GetMaterialItemListAsync("1", 0)).List.Single(m => m.Id == id);
 
@@ -62,7 +51,7 @@ namespace PriviRel.Tests
         {
             var (vm, m) = await Show("1005");
             vm.StartDownloadCommand.Execute(m);
-            await Until(() => m.DownLoadState == FileDownloadStatus.DownloadComplated);
+            await TestEnvironment.Until(() => m.DownLoadState == FileDownloadStatus.DownloadComplated);
 
             var pak = Path.Combine(FilePaths.ThreeDImportPaksFoldPath, m.PakName);
             Assert.StartsWith("pak 1005", File.ReadAllText(pak));
@@ -87,7 +76,7 @@ namespace PriviRel.Tests
                 else if (m.DownloadCompleted >= m.FileSize / 2) vm.PauseDownloadCommand.Execute(m);
             };
             vm.StartDownloadCommand.Execute(m);
-            await Until(() => !m.IsDownloading());
+            await TestEnvironment.Until(() => !m.IsDownloading());
             await Task.Delay(500);
             long onDisk = new FileInfo(m.ZIPath).Length;
             Assert.InRange(onDisk, m.FileSize / 2, m.FileSize - 1);
@@ -99,7 +88,7 @@ namespace PriviRel.Tests
 
             resumed = new List<long>();
             vm.StartDownloadCommand.Execute(m);
-            await Until(() => m.DownLoadState == FileDownloadStatus.DownloadComplated);
+            await TestEnvironment.Until(() => m.DownLoadState == FileDownloadStatus.DownloadComplated);
             Assert.True(resumed.Min() > onDisk);
             Assert.StartsWith("pak 1006", File.ReadAllText(Path.Combine(FilePaths.ThreeDImportPaksFoldPath, m.PakName)));
         }
@@ -111,7 +100,7 @@ namespace PriviRel.Tests
             var m = new Material { Id = "t-bad", Title = "bad", FileName = "bad.zip", Resource = TestEnvironment.ServerUrl + "files/img/bad.png" };
             vm.Materials.Add(m);
             vm.StartDownloadCommand.Execute(m);
-            await Until(() => m.DownLoadState == FileDownloadStatus.Error);
+            await TestEnvironment.Until(() => m.DownLoadState == FileDownloadStatus.Error);
             Assert.False(File.Exists(Path.Combine(FilePaths.ThreeDImportPaksFoldPath, "bad.pak")));
             Assert.DoesNotContain(ImportConfig.Read().ThreeDImportSceneList, s => s.Id == m.Id);
             Assert.Empty(added);
@@ -127,12 +116,12 @@ namespace PriviRel.Tests
             // the view selects the first sort field
             vm.SelectedSortField = vm.MaterialSortFields[0];
             vm.OnNavigatedTo(null);
-            await Until(() => vm.PageNums.Count == 2);
+            await TestEnvironment.Until(() => vm.PageNums.Count == 2);
             Assert.Equal(new[] { "-1" }.Concat(albums.List.Select(a => a.Id)), vm.Albums.Select(a => a.Id));
             Assert.Equal(pages[0].List.Select(m => m.Id), vm.Materials.Select(m => m.Id));
 
             vm.NextPageCommand.Execute();
-            await Until(() => vm.Materials.Select(m => m.Id).SequenceEqual(pages[1].List.Select(m => m.Id)));
+            await TestEnvironment.Until(() => vm.Materials.Select(m => m.Id).SequenceEqual(pages[1].List.Select(m => m.Id)));
             var all = pages[0].List.Concat(pages[1].List).ToList();
             Assert.Contains(all, m => m.FreeTrial == 1);
             Assert.All(all, m => Assert.Equal(m.FreeTrial == 1, Scene.FreeTrialIDList.Contains(m.Id)));
@@ -140,7 +129,7 @@ namespace PriviRel.Tests
             // an album picked on page 2 opens at its own page 1
             var own = await NortaRixAPIHelper.GetMaterialItemListAsync(vm.Albums[1].Id, 0, 1, 20, 2);
             vm.SelectedAlbum = vm.Albums[1];
-            await Until(() => vm.PageNum.Num == 1 && vm.Materials.Select(m => m.Id).SequenceEqual(own.List.Select(m => m.Id)));
+            await TestEnvironment.Until(() => vm.PageNum.Num == 1 && vm.Materials.Select(m => m.Id).SequenceEqual(own.List.Select(m => m.Id)));
         }
     }
 }

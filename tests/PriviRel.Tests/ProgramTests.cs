@@ -31,7 +31,6 @@ namespace PriviRel.Tests
         {
             string cfg = Path.Combine(AppContext.BaseDirectory, "Version.cfg");
             var material = NortaRixAPIHelper.MaterialVersion;
-            Directory.CreateDirectory(FilePaths.ThreeDAppDataFoldPath); // as App.OnStartup does
             if (text != null)
             {
                 File.WriteAllText(cfg, text);
@@ -97,7 +96,7 @@ namespace PriviRel.Tests
             File.WriteAllText(Path.Combine(sent, "CrashContext.runtime-xml"), "<Context><CommandLine>-uid=42 -ProjectVersion=24.9.2.0</CommandLine></Context>");
             File.WriteAllText(Path.Combine(kept, "crash.log"), "no runtime-xml");
             var proxy = WebRequest.DefaultWebProxy;
-            WebRequest.DefaultWebProxy = new WebProxy("http://127.0.0.1:5199");
+            WebRequest.DefaultWebProxy = new WebProxy(TestEnvironment.ServerUrl);
             try
             {
                 BugReporter.Report();

@@ -4,7 +4,6 @@ using System.Configuration;
 using System.Linq;
 using System.Threading.Tasks;
 using PriviRel.Core.API;
-using PriviRel.Core.Helper;
 using PriviRel.Core.Models;
 using Xunit;
 
@@ -15,12 +14,6 @@ namespace PriviRel.Tests
     /// </summary>
     public class ServerApiTests
     {
-        public ServerApiTests()
-        {
-            // every request sends it as a header; the program sets it at start
-            HttpUtils.Version ??= new Version(24, 5, 1, 0);
-        }
-
         [Fact]
         public async Task MaterialListPagesInTheOrderAsked()
         {

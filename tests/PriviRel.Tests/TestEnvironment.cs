@@ -1,6 +1,9 @@
+using PriviRel.Core.Constants;
+using PriviRel.Core.Helper;
 using System;
 using System.IO;
 using System.Runtime.CompilerServices;
+using System.Threading.Tasks;
 using Xunit;
 
 [assembly: CollectionBehavior(DisableTestParallelization = true)]
@@ -18,6 +21,17 @@ namespace PriviRel.Tests
         /// <summary>The server stand-in that tests/run starts.</summary>
         public const string ServerUrl = "http://127.0.0.1:5199/";
 
+        /// <summary>Waits up to 10 s for work the program finishes on another thread.</summary>
+        public static async Task Until(Func<bool> done)
+        {
+            for (int i = 0; i < 200; i++)
+            {
+                try { if (done()) return; } catch { }
+                await Task.Delay(50);
+            }
+            Assert.Fail("timed out");
+        }
+
         [ModuleInitializer]
         public static void Init()
         {
@@ -33,6 +47,10 @@ namespace PriviRel.Tests
             {
                 Directory.CreateDirectory(Path.Combine(work, dir));
             }
+            // as the program has them once started: App.OnStartup makes the app-data folder, and
+            // MainWindowViewModel sets the version that every request sends
+            Directory.CreateDirectory(FilePaths.ThreeDAppDataFoldPath);
+            HttpUtils.Version = new Version(24, 5, 1, 0);
         }
     }
 }

@@ -3,7 +3,6 @@ using System.IO;
 using System.Net.Http;
 using System.Reflection;
 using System.Threading.Tasks;
-using PriviRel.Core.Constants;
 using PriviRel.Core.Helper;
 using PriviRel.Modules.UpgradeSystem.ViewModels;
 using Xunit;
@@ -16,12 +15,6 @@ namespace PriviRel.Tests
     /// </summary>
     public class UpgradeTests
     {
-        public UpgradeTests()
-        {
-            HttpUtils.Version ??= new Version(24, 5, 1, 0);
-            Directory.CreateDirectory(FilePaths.ThreeDAppDataFoldPath);
-        }
-
         private static Task<SoftUpdateResult> Check(string current)
         {
             File.WriteAllText(Path.Combine(Environment.CurrentDirectory, "Version.cfg"), current);

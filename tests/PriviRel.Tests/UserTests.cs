@@ -104,17 +104,11 @@ namespace PriviRel.Tests
         [Fact]
         public async Task LetterOpensOnceTheRemoteConfigLoadsUntilSeen()
         {
-            // as the program has them when the user view loads
-            HttpUtils.Version ??= new Version(24, 5, 1, 0);
-            Directory.CreateDirectory(FilePaths.ThreeDAppDataFoldPath);
             var dialogs = new DialogRecorder();
             var module = new ModuleUserViewModel(null, dialogs, null, null);
             Assert.True(new LetterConfig().Save());
             module.LoadedCommand.Execute();
-            for (int i = 0; i < 100 && dialogs.Shown == null; i++)
-            {
-                await Task.Delay(100);
-            }
+            await TestEnvironment.Until(() => dialogs.Shown != null);
             Assert.Equal("AdvancedLetterView", dialogs.Shown);
             Assert.Contains("\"enable_advanced_letter\": \"true\"", File.ReadAllText(FilePaths.RemoteConfigFilePath));
 
