@@ -51,6 +51,8 @@ namespace PriviRel.Tests
         {
             var (vm, m) = await Show("1005");
             vm.StartDownloadCommand.Execute(m);
+            // the user turns to another page while it downloads
+            vm.Materials.Clear();
             await TestEnvironment.Until(() => m.DownLoadState == FileDownloadStatus.DownloadComplated);
 
             var pak = Path.Combine(FilePaths.ThreeDImportPaksFoldPath, m.PakName);

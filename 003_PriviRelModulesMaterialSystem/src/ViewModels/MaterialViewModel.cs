@@ -216,10 +216,14 @@ namespace PriviRel.Modules.MaterialSystem.ViewModels
                     await GoToPageAsync(1, true);
 
                     // Set only when loading succeeds; after an exception init stays false, and the
-                    // next navigation tries again and adds a further "all" album.
+                    // next navigation tries again with an empty album list.
                     init = true;
                 }
-                catch { }
+                catch (Exception ex)
+                {
+                    Albums.Clear();
+                    ShowToast(ex.Message);
+                }
             }
             finally
             {
@@ -545,8 +549,8 @@ namespace PriviRel.Modules.MaterialSystem.ViewModels
 
             var type = e.type;
 
-            // Ignores events for items not on the current page; the matched item is then looked up
-            // again by Id.
+            // Events for items not on the current page are ignored, except completion, which still
+            // imports the material; an item on the page is looked up again by Id.
             if (Materials.Contains(material))
             {
                 var filterMaterials = Materials.Where(a => a.Id == material.Id);
@@ -558,7 +562,7 @@ namespace PriviRel.Modules.MaterialSystem.ViewModels
                     }
                 }
             }
-            else
+            else if (type != FileDownloadStatus.DownloadComplated)
             {
                 return;
             }
