@@ -128,7 +128,14 @@ namespace PriviRel.Modules.ImportSceneSystem.ViewModels
                 {
                     return (targetPakPath, targetImgPath);
                 }
-                File.Copy(sourcePakPath, targetPakPath, true);
+                try
+                {
+                    File.Copy(sourcePakPath, targetPakPath, true);
+                }
+                catch (Exception ex)
+                {
+                    ShowToast(ex.Message);
+                }
                 return (targetPakPath, targetImgPath);
             }
 
