@@ -45,7 +45,8 @@ namespace Prism.Events
     {
         private readonly List<(Action<TPayload> Action, ThreadOption Option)> subscriptions = new List<(Action<TPayload>, ThreadOption)>();
 
-        public void Subscribe(Action<TPayload> action, ThreadOption threadOption = ThreadOption.PublisherThread)
+        // Every subscriber is held strongly here, whatever keepSubscriberReferenceAlive says.
+        public void Subscribe(Action<TPayload> action, ThreadOption threadOption = ThreadOption.PublisherThread, bool keepSubscriberReferenceAlive = false)
         {
             lock (subscriptions)
             {

@@ -34,11 +34,11 @@ namespace PriviRel.Modules.UserSystem.Views
                 w.Topmost = false;
             }
             // If no host window was found, w is null here and the close handler would throw when
-            // the event fires.
+            // the event fires. The handler is held strongly: nothing else keeps this lambda alive.
             eventAggregator.GetEvent<CloseLoginWindowEvent>().Subscribe(s =>
             {
                 w.Close();
-            }, ThreadOption.UIThread);
+            }, ThreadOption.UIThread, true);
         }
     }
 }
