@@ -68,12 +68,16 @@ namespace PriviRel.Tests
         [Fact]
         public void DeleteAndAddChangeTheList()
         {
+            // the paks have no png of their own and share the default image
+            var shared = Path.Combine(FilePaths.ThreeDImportImgFoldPath, "__default.png");
+            File.WriteAllText(shared, "png");
             var gone = vm.Scenes[0];
             vm.DeleteSceneCommand.Execute(gone);
             Assert.DoesNotContain(gone, vm.Scenes);
             Assert.Equal(40, vm.Total);
             Assert.DoesNotContain(ImportConfig.Read().ThreeDImportSceneList, s => s.Id == gone.Id);
             Assert.False(File.Exists(gone.PakFullPath));
+            Assert.True(File.Exists(shared));
 
             File.WriteAllText(Path.Combine(FilePaths.ThreeDImportPaksFoldPath, "new.pak"), "pak");
             var added = Scene.CreateFromPakFile(Path.Combine(FilePaths.ThreeDImportPaksFoldPath, "new.pak"));
@@ -121,11 +125,11 @@ namespace PriviRel.Tests
         {
             VMLocator.EventAggregator ??= events;
             VMLocator.UserViewModel.IsLogin = false;
-            var scene = new Scene { Project = "/Project/PriviRel.exe", SavPath = "sav1", AnotherName = "name1", LevelName = "level1" };
+            var scene = new Scene { Project = "/Project/PriviRel.exe", SavPath = "my sav", AnotherName = "name 1", LevelName = "level1" };
             ProcessHepler.Current = new ProcessHepler(scene, 2, false, 3, events);
             var args = ArgsHelper.Create(2, IntPtr.Zero, false, 3).ToFormatString();
             ProcessHepler.Current = null;
-            Assert.Contains("-display=3 -savPath=sav1 -anotherName=name1 -levelName=level1 ", args);
+            Assert.Contains("-display=3 -savPath=\"my sav\" -anotherName=\"name 1\" -levelName=\"level1\" ", args);
             Assert.Contains("-currentID=2 ", args);
         }
     }

@@ -567,7 +567,8 @@ namespace PriviRel.Core.API
                 sbUrl.Append("/");
             }
 
-            sbUrl.Append(apiName);
+            // The slash above stands alone, so one leading the API name is dropped.
+            sbUrl.Append(apiName.TrimStart('/'));
             return sbUrl.ToString();
         }
 

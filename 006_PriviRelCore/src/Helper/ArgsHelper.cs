@@ -58,7 +58,17 @@ namespace PriviRel.Core.Helper
                     {
                         using (var fileStream = new FileStream(userHeadImagePath, FileMode.Create, FileAccess.Write))
                         {
-                            tempstream.CopyTo(fileStream);
+                            try
+                            {
+                                tempstream.CopyTo(fileStream);
+                            }
+                            catch
+                            {
+                                // A partial image is not kept, so the next start downloads it again.
+                                fileStream.Close();
+                                FileUtil.DeleteFile(userHeadImagePath);
+                                throw;
+                            }
                             localPath = userHeadImagePath;
                         }
                     }
@@ -115,8 +125,9 @@ namespace PriviRel.Core.Helper
 
 		public string ToFormatString()
 		{
-			// The aspect is sent as -display, and token is computed at the moment this runs.
-			return $"-uid={uid} -isFree={isFree} -appVersion={appVersion} -parentHwnd={parentHwnd} -imageFile={imageFile} -currentID={currentID} -token={token} -display={aspect} -savPath={savPath} -anotherName={anotherName} -levelName={levelName} -ProjectVersion={ProjectVersion}";
+			// The aspect is sent as -display, and token is computed at the moment this runs. Paths
+			// and names are quoted, as they may hold spaces.
+			return $"-uid={uid} -isFree={isFree} -appVersion={appVersion} -parentHwnd={parentHwnd} -imageFile=\"{imageFile}\" -currentID={currentID} -token={token} -display={aspect} -savPath=\"{savPath}\" -anotherName=\"{anotherName}\" -levelName=\"{levelName}\" -ProjectVersion={ProjectVersion}";
 		}
 	}
 }

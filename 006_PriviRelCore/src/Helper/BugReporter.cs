@@ -68,10 +68,10 @@ namespace PriviRel.Core.Helper
 
                     // Splitting on '-' turns "-uid=42 -ProjectVersion=1.2" into "uid=42 " and
                     // "ProjectVersion=1.2". Each value is the text after the first '=', so a value
-                    // containing '-' is cut short.
+                    // containing '-' is cut short; the uid is trimmed of the space before the next '-'.
                     var params_ = CommandLineValue.Split('-');
 
-                    string uid = params_.FirstOrDefault(i => i.Contains("uid"))?.Split('=')[1];
+                    string uid = params_.FirstOrDefault(i => i.Contains("uid"))?.Split('=')[1].Trim();
                     var paramProjectVersion = params_.FirstOrDefault(i => i.Contains("ProjectVersion"));
                     //没有把新版本程序传日志过来,需要进程内获取新版本
                     string versionCode = paramProjectVersion?.Split('=')[1];

@@ -28,8 +28,8 @@ namespace PriviRel.Core.Helper
         private long total;
         private long done;
         /// <summary>
-        /// Set only by CompressDirectory. While false, per-file progress is raised through
-        /// Extracting. While true, it goes through Compressing.
+        /// Set by CompressDirectory and cleared by ExtractArchive. While false, per-file progress is
+        /// raised through Extracting. While true, it goes through Compressing.
         /// </summary>
         private bool uncompress;
 
@@ -83,10 +83,12 @@ namespace PriviRel.Core.Helper
         {
             try
             {
+                uncompress = false;
+                done = 0;
                 ZipFile zipFile = new ZipFile(FileName);
-                // The entry count comes from a separately opened ZipFile, closed before FastZip
-                // opens the same file.
-                total = zipFile.Count;
+                // The file entry count comes from a separately opened ZipFile, closed before
+                // FastZip opens the same file; folder entries complete no file.
+                total = zipFile.Cast<ZipEntry>().Count(e => e.IsFile);
                 zipFile.Close();
                 zip.ExtractZip(FileName, folder, "");
                 Console.WriteLine("ExtractZip OK ");
@@ -102,6 +104,7 @@ namespace PriviRel.Core.Helper
         public void CompressDirectory(string folder, string fullPath)
         {
             uncompress = true;
+            done = 0;
             DirectoryInfo dir = new DirectoryInfo(folder);
 
             // Counts files in all subfolders, to match the recursive CreateZip below.

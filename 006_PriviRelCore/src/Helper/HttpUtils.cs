@@ -238,9 +238,10 @@ namespace PriviRel.Core.Helper
 						data = Encoding.UTF8.GetBytes(paramContent);
 						// ContentLength counts UTF-8 bytes, not characters.
 						httpRequest.ContentLength = data.Length;
-						var request = httpRequest.GetRequestStream();
-						request.Write(data, 0, data.Length);
-						request.Close();
+						using (var request = httpRequest.GetRequestStream())
+						{
+							request.Write(data, 0, data.Length);
+						}
 					}
 				}
                

@@ -130,7 +130,10 @@ namespace PriviRel.Core.Helper
             }
             catch (Exception ex)
             {
-                // On failure, the window is restored the same way as after a normal exit.
+                // On failure, the error is logged, no scene counts as running, and the window is
+                // restored the same way as after a normal exit.
+                LogImpl.Instance.LogFatal(ex, "StartProcess");
+                Current = null;
                 ShowWindow(hWnd, (int)SW.SW_NORAMAL);
 
                 UIHelper.InvokeOnUI(() =>
@@ -158,16 +161,17 @@ namespace PriviRel.Core.Helper
             // The scene window belongs to a process with the name prefix below whose parent is the
             // launched process. Returns null when no scene runs or that child is not found yet,
             // and stores a found handle in Hwnd.
-            if (Current?.Process != null)
+            var current = Current;
+            if (current?.Process != null)
             {
-                int parentId = Current.Process.Id;
+                int parentId = current.Process.Id;
                 foreach (var p in Process.GetProcesses())
                 {
                     if (p.ProcessName.IndexOf("nortarix", StringComparison.OrdinalIgnoreCase) == 0)
                     {
                         if (ParentProcessUtilities.GetParentProcess(p.Id)?.Id == parentId)
                         {
-                            Current.Hwnd = p.MainWindowHandle;
+                            current.Hwnd = p.MainWindowHandle;
                             return p.MainWindowHandle.ToInt64();
                         }
                     }

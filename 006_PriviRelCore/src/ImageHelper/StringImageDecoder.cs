@@ -46,7 +46,9 @@ namespace PriviRel.Core.ImageHelper
                 case "https:":
                 case "https":
                 case "http":
-                    var dir = Path.Combine(Path.Combine(Path.GetTempPath(), Process.GetCurrentProcess().ProcessName), Path.GetFileName(src));
+                    // The cache file is named by the whole URL, so two URLs ending in the same
+                    // file name keep their own images.
+                    var dir = Path.Combine(Path.Combine(Path.GetTempPath(), Process.GetCurrentProcess().ProcessName), src.GetMD5());
                     if (FileUtil.IsFileExist(dir))
                         bs = ReadImageFromLocal(dir);
                     else

@@ -158,7 +158,10 @@ namespace PriviRel.Core.Models
                 return false;
             }
             config.ThreeDImportSceneList.Remove(item);
-            config.Save();
+            if (!config.Save())
+            {
+                return false;
+            }
             List<string> fileLists = new List<string>();
             // scenelist was taken before removal, so a count of 1 means this entry was the sole
             // user of the pak.
@@ -166,7 +169,11 @@ namespace PriviRel.Core.Models
             {
                 fileLists.Add(PakFullPath);
                 fileLists.Add(PakFullPath + ".info");
-                fileLists.Add(ImagePath);
+                // The shared default image stays for the other scenes that show it.
+                if (Path.GetFileName(ImagePath) != "__default.png")
+                {
+                    fileLists.Add(ImagePath);
+                }
             }
 
             foreach (var file in fileLists)
@@ -196,14 +203,12 @@ namespace PriviRel.Core.Models
                 config.ThreeDImportSceneList.RemoveAt(index);
                 config.ThreeDImportSceneList.Insert(index, this);
                 //重新保存文件
-                config.Save();
-                return true;
+                return config.Save();
             }
 
             //新的场景信息添加
             config.ThreeDImportSceneList.Add(this);
-            config.Save();
-            return true;
+            return config.Save();
         }
 
         /// <summary>
@@ -487,15 +492,19 @@ namespace PriviRel.Core.Models
         /// <summary>
         /// 保存操作
         /// </summary>
-        public void Save()
+        public bool Save()
         {
-            // Write errors are swallowed, so callers get no signal that the config was not saved.
+            // Write errors are swallowed; the result tells callers whether the config was saved.
             try
             {
                 string json = JsonUtil.ToJson(this);
                 FileUtil.WriteTextToFile(FilePaths.ThreeDInportConfigFilePath, json);
+                return true;
             }
-            catch { }
+            catch
+            {
+                return false;
+            }
         }
 
 

@@ -78,7 +78,7 @@ namespace PriviRel
         /// </summary>
         private static T GetValue<T>(string key, Func<T> defaultValue = null) where T : class
         {
-            if (jObject != null && jObject[key] != null)
+            if (jObject != null && jObject[key] != null && jObject[key].Type != JTokenType.Null)
             {
                 return jObject[key].ToObject<T>();
             }

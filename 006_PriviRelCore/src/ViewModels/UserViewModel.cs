@@ -109,7 +109,17 @@ namespace PriviRel.Core.ViewModels
                         {
                             using (FileStream fileStream = new FileStream(appDataPath, FileMode.Create, FileAccess.Write))
                             {
-                                await inputStream.CopyToAsync(fileStream);
+                                try
+                                {
+                                    await inputStream.CopyToAsync(fileStream);
+                                }
+                                catch
+                                {
+                                    // A partial image is not kept, so the next call downloads it again.
+                                    fileStream.Close();
+                                    FileUtil.DeleteFile(appDataPath);
+                                    throw;
+                                }
                                 headimgFile = appDataPath;
                             }
                         }
@@ -151,7 +161,7 @@ namespace PriviRel.Core.ViewModels
                             var args = ArgsHelper.Create(ProcessHepler.Current.Index, ProcessHepler.Current.SelfHwnd, ProcessHepler.Current.Scene.IsFree(),
                                 ProcessHepler.Current.Aspect);
                             string imageFile = args.imageFile;
-                            var json = JsonUtil.ToJson(new { UserId = User.uid, ProjectVersion = args.appVersion, IsFreeVersion = args.isFree, 
+                            var json = JsonUtil.ToJson(new { UserId = User?.uid, ProjectVersion = args.appVersion, IsFreeVersion = args.isFree, 
                                 ImageFile = imageFile, SavPath = args.savPath, AnotherName= args.anotherName,
                                 ProjectExtra = args.levelName, ProjectName = args.ProjectVersion});
                             // Type 2 is sent in the WM_COPYDATA reserved field so the receiver can
@@ -199,8 +209,11 @@ namespace PriviRel.Core.ViewModels
             cds.pData = p;
             IntPtr cbdStructPtr = Marshal.AllocHGlobal(Marshal.SizeOf(cds));
             Marshal.StructureToPtr(cds, cbdStructPtr, false);
-            // SendMessage blocks until the target window has handled the message.
+            // SendMessage blocks until the target window has handled the message, so both buffers
+            // can be freed after it.
             SendMessage(hwnd, 0x004A, IntPtr.Zero, cbdStructPtr);
+            Marshal.FreeHGlobal(cbdStructPtr);
+            Marshal.FreeHGlobal(p);
         }
 
         public FeatureVersionType FeatureVersionType
