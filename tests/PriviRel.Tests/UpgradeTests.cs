@@ -3,6 +3,7 @@ using System.IO;
 using System.Net.Http;
 using System.Reflection;
 using System.Threading.Tasks;
+using Newtonsoft.Json;
 using PriviRel.Core.Helper;
 using PriviRel.Modules.UpgradeSystem.ViewModels;
 using Xunit;
@@ -40,6 +41,16 @@ namespace PriviRel.Tests
             }
         }
 
+        // isForce 1 is a forced update, stable 2 a gray release; a forced one is never gray
+        [Theory]
+        [InlineData("{isForce:0,stable:2}", false, true)]
+        [InlineData("{isForce:1,stable:2}", true, false)]
+        public void ForcedAndGrayUpdatesAreToldApart(string detail, bool forced, bool gray)
+        {
+            var result = JsonConvert.DeserializeObject<SoftUpdateResult>("{upgradeStatus:1,detail:" + detail + "}");
+            Assert.Equal((forced, gray), (result.IsConstraint(), result.IsGrayUpdate()));
+        }
+
         [Fact]
         public async Task SetupFileMustBeWholeAndMatchTheMd5()
         {
@@ -75,6 +86,11 @@ namespace PriviRel.Tests
             new UpdateSetting { ShowTime = DateTime.Now.AddHours(-25) }.Save();
             cache.SetValue(null, null);
             Assert.False(Helper.DisableShowUpdate());
+            Assert.True(Helper.IsAutoCheck() && Helper.IsStableCheck());
+
+            // a settings file that holds only null reads as the defaults
+            File.WriteAllText(Path.Combine(PriviRel.Core.Constants.FilePaths.ThreeDAppDataFoldPath, "UpdateSetting.config"), "null");
+            cache.SetValue(null, null);
             Assert.True(Helper.IsAutoCheck() && Helper.IsStableCheck());
         }
     }

@@ -30,19 +30,19 @@ namespace PriviRel.Modules.UpgradeSystem.ViewModels
 
         /// <summary>
         /// Returns false when detail is null or when the update is mandatory, so a mandatory update
-        /// is never also treated as a gray one.
+        /// is never also treated as a gray one; a gray release has stable 2.
         /// </summary>
         public bool IsGrayUpdate()
         {
             if (IsConstraint()) return false;
-            return detail?.isForce == 1;
+            return detail?.stable == 2;
         }
         /// <summary>
-        /// True only when detail is present and isForce is 2; a null detail yields false.
+        /// True only when detail is present and isForce is 1; a null detail yields false.
         /// </summary>
         public bool IsConstraint()
         {
-            return detail?.isForce == 2;
+            return detail?.isForce == 1;
         }
 
         public void SetValue(SoftUpdateResult ret)

@@ -204,12 +204,17 @@ namespace PriviRel.Modules.UpgradeSystem.ViewModels
                     throw new Exception("请求失败");
                 }
 
-                var result = jObject["data"].ToObject<SoftUpdateResult>();
+                var result = jObject["data"]?.ToObject<SoftUpdateResult>();
                 #endregion
 
                 if (result != null && result.upgradeStatus == 0 && result.detail == null)
                 {
                     throw new SoftNewestException("当前版本已经是最新版本");
+                }
+
+                if (result?.detail == null)
+                {
+                    throw new Exception("请求失败");
                 }
 
                 Version lastVer = null;
@@ -536,7 +541,7 @@ namespace PriviRel.Modules.UpgradeSystem.ViewModels
             {
                 var setting = UpdateSetting.Load();
 
-                return setting.AutoCheckUpdate;
+                return setting?.AutoCheckUpdate ?? true;
             }
             /// <summary>
             /// 是否仅检查稳定版
