@@ -70,12 +70,17 @@ public partial class App : PrismApplication
 
     /// <summary>
     /// Creates a DispatcherTimer that calls BugReporter.Report every interval (60 s by default) for
-    /// the rest of the run. Each call starts another independent timer, and the timer is never
-    /// stopped.
+    /// the rest of the run. Only the first call starts it, and the timer is never stopped.
     /// </summary>
+    private DispatcherTimer reportTimer;
+
     private void ReportBugInterval(double seconds = 60.0)
     {
-        DispatcherTimer t = new DispatcherTimer()
+        if (reportTimer != null)
+        {
+            return;
+        }
+        DispatcherTimer t = reportTimer = new DispatcherTimer()
         {
             Interval = TimeSpan.FromSeconds(seconds)
         };
@@ -125,7 +130,7 @@ public partial class App : PrismApplication
             }
         }
 
-        // Every unmatched resolve request starts one more reporting timer.
+        // An unmatched resolve request makes sure the reporting timer runs.
         ReportBugInterval();
         return null;
     }

@@ -107,9 +107,9 @@ public partial class MainWindow
                     else if (CopyDataStruct.Reserved.ToInt64() == 4)
                     {
                         System.Diagnostics.Trace.WriteLine("Recv msg type 4");
-                        // Length is passed as a character count to PtrToStringAuto. Text that does
+                        // Length is the byte count of UTF-8 text, as in message 5. Text that does
                         // not parse as an int clears Aspect, so no scene runs on exit.
-                        string aspect = Marshal.PtrToStringAuto(CopyDataStruct.pData, CopyDataStruct.Length);
+                        string aspect = Marshal.PtrToStringUTF8(CopyDataStruct.pData, CopyDataStruct.Length);
                         System.Diagnostics.Trace.WriteLine("Recv msg type 4 data:" + aspect);
                         
                         if (int.TryParse(aspect, out var res))
