@@ -80,8 +80,11 @@ namespace PriviRel.Modules.SceneSystem.ViewModels
                     Task.Run(() =>
                     {
                         // Copies the chosen image to a temp path first, so the preview shows a
-                        // copy that Save later copies again into the import folder.
-                        var targetPath = Path.ChangeExtension(Path.GetTempFileName(), Path.GetExtension(sourceFilePath));
+                        // copy that Save later copies again into the import folder. The empty
+                        // file that names the temp path is removed.
+                        var tempFile = Path.GetTempFileName();
+                        var targetPath = Path.ChangeExtension(tempFile, Path.GetExtension(sourceFilePath));
+                        File.Delete(tempFile);
                         File.Copy(sourceFilePath, targetPath, true);
                         if (File.Exists(targetPath))
                         {
@@ -90,12 +93,12 @@ namespace PriviRel.Modules.SceneSystem.ViewModels
                             return;
                         }
                         ShowToast("拷贝图片文件失败！");
-                    });
+                    }).ContinueWith(t => ShowToast("拷贝图片文件失败！"), TaskContinuationOptions.OnlyOnFaulted);
                 }
                 catch (Exception)
                 {
-                    // Only reached if something fails before Task.Run starts, because exceptions
-                    // inside the task are not caught here.
+                    // Only reached if something fails before Task.Run starts; a copy that fails
+                    // inside the task is shown by the continuation.
                     ShowToast("图片格式不符合，请上传PNG格式图片");
                 }
             }
