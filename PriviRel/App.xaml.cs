@@ -80,17 +80,17 @@ public partial class App : PrismApplication
         {
             return;
         }
-        DispatcherTimer t = reportTimer = new DispatcherTimer()
+        reportTimer = new DispatcherTimer()
         {
             Interval = TimeSpan.FromSeconds(seconds)
         };
 
-        t.Tick += (s, e) =>
+        reportTimer.Tick += (s, e) =>
         {
             BugReporter.Report();
         };
 
-        t.Start();
+        reportTimer.Start();
     }
 
     /// <summary>
@@ -102,31 +102,27 @@ public partial class App : PrismApplication
         if (args.Name.StartsWith("BouncyCastle.Crypto"))
         {
             string dllPath = ReflectionUtil.GetDllNameFromAssemblyName(args.Name);
-            string settingFullPath = System.IO.Path.Combine(AppDomain.CurrentDomain.SetupInformation.ApplicationBase, dllPath);
-            if (!System.IO.File.Exists(settingFullPath))
+            string dllFullPath = System.IO.Path.Combine(AppDomain.CurrentDomain.SetupInformation.ApplicationBase, dllPath);
+            if (!System.IO.File.Exists(dllFullPath))
             {
                 return null;
             }
             else
             {
-                Assembly assem = Assembly.LoadFile(settingFullPath);
-
-                return assem;
+                return Assembly.LoadFile(dllFullPath);
             }
         }
         else if (args.Name.StartsWith("log4net"))
         {
             string dllPath = ReflectionUtil.GetDllNameFromAssemblyName(args.Name);
-            string settingFullPath = System.IO.Path.Combine(AppDomain.CurrentDomain.SetupInformation.ApplicationBase, dllPath);
-            if (!System.IO.File.Exists(settingFullPath))
+            string dllFullPath = System.IO.Path.Combine(AppDomain.CurrentDomain.SetupInformation.ApplicationBase, dllPath);
+            if (!System.IO.File.Exists(dllFullPath))
             {
                 return null;
             }
             else
             {
-                Assembly assem = Assembly.LoadFile(settingFullPath);
-
-                return assem;
+                return Assembly.LoadFile(dllFullPath);
             }
         }
 
@@ -180,9 +176,8 @@ public partial class App : PrismApplication
 
     protected override Window CreateShell()
     {
-        var window = this.Container.Resolve<PriviRel.Views.MainWindow>();
+        return this.Container.Resolve<PriviRel.Views.MainWindow>();
 
-        return window;
     }
 
     /// <summary>

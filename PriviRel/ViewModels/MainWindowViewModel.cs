@@ -92,8 +92,8 @@ public class MainWindowViewModel : ViewModelBase
             // Start failure is rethrown, which fails construction of the view model.
             if (!string.IsNullOrEmpty(Version))
             {
-                string StartSoftwareVersion = Version;
-                SensorsHelper.Instance.PriviRelStartProgram(StartSoftwareVersion, true, "无");
+                SensorsHelper.Instance.PriviRelStartProgram(Version, true, "无");
+
             }
         }
         catch (Exception)

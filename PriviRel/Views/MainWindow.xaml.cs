@@ -31,7 +31,7 @@ public partial class MainWindow
     /// Holds the aspect value from a type-4 message until the scene process exits; null means no
     /// scene runs again.
     /// </summary>
-    public System.Nullable<int> Aspect { get; private set; }
+    public int? Aspect { get; private set; }
 
     public MainWindow(IEventAggregator eventAggregator, IDialogService dialogService)
     {
@@ -61,7 +61,7 @@ public partial class MainWindow
             int aspect = this.Aspect.Value;
             System.Diagnostics.Trace.WriteLine($"process invoke {aspect}");
             // The value is cleared before Run so that a later exit does not replay it.
-            this.Aspect = default(System.Nullable<int>);
+            this.Aspect = null;
             scene.Run(this.EventAggregator, aspect);
         }));
     }
@@ -83,8 +83,8 @@ public partial class MainWindow
             // WM_DEVICECHANGE: only device arrival (0x8000), removal complete (0x8004) and node
             // change (0x7) publish USBChanged.
             case 0x219:
-                int flag = (int)wParam;
-                if (flag != 0x8004 && flag != 0x8000 && flag != 0x7)
+                int eventType = (int)wParam;
+                if (eventType != 0x8004 && eventType != 0x8000 && eventType != 0x7)
                 {
                     break;
                 }
@@ -123,12 +123,11 @@ public partial class MainWindow
                     }
                     else if (CopyDataStruct.Reserved.ToInt64() == 5)
                     {
-                        byte[] bytes1;
                         // The Unicode string is read up to its null terminator, turned back into
                         // its bytes, and then Length of those bytes is decoded as UTF-8.
                         var str = Marshal.PtrToStringUni(CopyDataStruct.pData);
-                        bytes1 = Encoding.Unicode.GetBytes(str);
-                        string text = Encoding.UTF8.GetString(bytes1, 0, CopyDataStruct.Length);
+                        byte[] bytes = Encoding.Unicode.GetBytes(str);
+                        string text = Encoding.UTF8.GetString(bytes, 0, CopyDataStruct.Length);
                         var scene = ProcessHepler.Current?.Scene;
                         if (null != scene)
                         {
@@ -168,11 +167,12 @@ public partial class MainWindow
                                     // so both must be matched before either is updated.
                                     if (action == "0")
                                     {
-                                        var scene_ = impConfig.ThreeDImportSceneList.Find(i => i.Id == scene.Id && i.SavPath == scene.SavPath);
-                                        if (null != scene_)
+                                        var savedScene = impConfig.ThreeDImportSceneList.Find(i => i.Id == scene.Id && i.SavPath == scene.SavPath);
+                                        if (null != savedScene)
                                         {
                                             scene.SavPath = savPath;
-                                            scene_.SavPath = savPath;
+                                            savedScene.SavPath = savPath;
+
                                         }
                                     }
                                     else if (action == "1")
