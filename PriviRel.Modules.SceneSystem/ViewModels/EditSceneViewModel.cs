@@ -71,8 +71,8 @@ namespace PriviRel.Modules.SceneSystem.ViewModels
             var dlg = new Microsoft.Win32.OpenFileDialog();
             dlg.Filter = ".png | *.png";
             dlg.Multiselect = false;
-            var result = dlg.ShowDialog();
-            if (result == true)
+            if (dlg.ShowDialog() == true)
+
             {
                 try
                 {
