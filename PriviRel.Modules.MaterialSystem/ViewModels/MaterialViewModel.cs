@@ -258,16 +258,17 @@ namespace PriviRel.Modules.MaterialSystem.ViewModels
             CollectionUtil.ListDiff(PageNums.ToList(), pages, ref listAdd, ref listDelete);
             if (listAdd?.Count > 0)
             {
-                foreach (var left in listAdd)
+                foreach (var item in listAdd)
                 {
-                    PageNums.Add(left);
+                    PageNums.Add(item);
                 }
             }
             if (listDelete?.Count > 0)
             {
-                foreach (var left in listDelete)
+                foreach (var item in listDelete)
                 {
-                    PageNums.Remove(left);
+                    PageNums.Remove(item);
+
                 }
             }
         }
