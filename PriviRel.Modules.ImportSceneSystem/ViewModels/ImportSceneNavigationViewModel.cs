@@ -68,7 +68,7 @@ namespace PriviRel.Modules.ImportSceneSystem.ViewModels
         public string SelectFile()
         {
             string filter = "*.pak";
-            string title = $".pak | {filter}";
+            string filterText = $".pak | {filter}";
             OpenFileDialog openFileDialog = new OpenFileDialog
             {
                 Title = "选择文件",
@@ -76,7 +76,7 @@ namespace PriviRel.Modules.ImportSceneSystem.ViewModels
                 RestoreDirectory = true,
                 CheckPathExists = true,
                 CheckFileExists = true,
-                Filter = title
+                Filter = filterText
             };
             if (openFileDialog.ShowDialog() == true)
             {
@@ -102,7 +102,8 @@ namespace PriviRel.Modules.ImportSceneSystem.ViewModels
             string imageName;
             // For "C:\s\Lab.pak" the preview is looked for as "C:\s\Lab.png" and both files keep
             // their names in the import folders.
-            string sourceFileName = Path.GetFileNameWithoutExtension(sourceFilePath).TrimStart(Array.Empty<char>()).TrimEnd(Array.Empty<char>());
+            string sourceFileName = Path.GetFileNameWithoutExtension(sourceFilePath).TrimStart().TrimEnd();
+
             string fileDir = Path.GetDirectoryName(sourceFilePath);
             sourceImgPath = Path.Combine(fileDir, sourceFileName + ".png");
             string targetPakPath = Path.Combine(FilePaths.ThreeDImportPaksFoldPath, Path.GetFileName(sourcePakPath));
