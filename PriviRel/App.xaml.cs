@@ -177,7 +177,6 @@ public partial class App : PrismApplication
     protected override Window CreateShell()
     {
         return this.Container.Resolve<PriviRel.Views.MainWindow>();
-
     }
 
     /// <summary>

@@ -103,7 +103,6 @@ namespace PriviRel.Modules.ImportSceneSystem.ViewModels
             // For "C:\s\Lab.pak" the preview is looked for as "C:\s\Lab.png" and both files keep
             // their names in the import folders.
             string sourceFileName = Path.GetFileNameWithoutExtension(sourceFilePath).TrimStart().TrimEnd();
-
             string fileDir = Path.GetDirectoryName(sourceFilePath);
             sourceImgPath = Path.Combine(fileDir, sourceFileName + ".png");
             string targetPakPath = Path.Combine(FilePaths.ThreeDImportPaksFoldPath, Path.GetFileName(sourcePakPath));

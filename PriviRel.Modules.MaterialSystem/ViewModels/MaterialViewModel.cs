@@ -268,7 +268,6 @@ namespace PriviRel.Modules.MaterialSystem.ViewModels
                 foreach (var item in listDelete)
                 {
                     PageNums.Remove(item);
-
                 }
             }
         }

@@ -72,7 +72,6 @@ namespace PriviRel.Modules.SceneSystem.ViewModels
             dlg.Filter = ".png | *.png";
             dlg.Multiselect = false;
             if (dlg.ShowDialog() == true)
-
             {
                 try
                 {

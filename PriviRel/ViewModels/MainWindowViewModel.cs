@@ -93,7 +93,6 @@ public class MainWindowViewModel : ViewModelBase
             if (!string.IsNullOrEmpty(Version))
             {
                 SensorsHelper.Instance.PriviRelStartProgram(Version, true, "无");
-
             }
         }
         catch (Exception)

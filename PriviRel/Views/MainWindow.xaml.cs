@@ -172,7 +172,6 @@ public partial class MainWindow
                                         {
                                             scene.SavPath = savPath;
                                             savedScene.SavPath = savPath;
-
                                         }
                                     }
                                     else if (action == "1")
