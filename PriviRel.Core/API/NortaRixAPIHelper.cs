@@ -165,8 +165,8 @@ namespace PriviRel.Core.API
             code = "";
             // JObject.Parse throws on text that is not a JSON object, so callers must handle
             // exceptions as well as a null return.
-            JObject obj2 = JObject.Parse(json);
-            if (obj2 == null || !obj2.HasValues)
+            JObject jsonObject = JObject.Parse(json);
+            if (jsonObject == null || !jsonObject.HasValues)
             {
                 return null;
             }
@@ -174,13 +174,13 @@ namespace PriviRel.Core.API
 
             ApiResult<T> apiResult = new ApiResult<T>();
             // Without a "code" field, the result comes back with Code null and no Result.
-            if (obj2.TryGetValue("code", out token))
+            if (jsonObject.TryGetValue("code", out token))
             {
                 apiResult.Code = token.Value<string>();
                 // Result is filled only for code "0"; any other code returns just the code.
                 if (apiResult.Code == "0")
                 {
-                    apiResult.Result = obj2["data"].ToObject<T>();
+                    apiResult.Result = jsonObject["data"].ToObject<T>();
                 }
             }
             code = apiResult.Code;
@@ -333,10 +333,10 @@ namespace PriviRel.Core.API
         {
             Dictionary<string, string> param = new Dictionary<string, string>();
             param.Add("albumId", albumId);
-            param.Add("orderType", orderType.ToString() ?? "");
-            param.Add("currentPage", currentPage.ToString() ?? "");
-            param.Add("pageSize", pageSize.ToString() ?? "");
-            param.Add("libraryType", libraryType.ToString() ?? "");
+            param.Add("orderType", orderType.ToString());
+            param.Add("currentPage", currentPage.ToString());
+            param.Add("pageSize", pageSize.ToString());
+            param.Add("libraryType", libraryType.ToString());
             // With no priceType given, -1 is sent, which the parameter doc describes as both free
             // and paid items.
             int tmpPriceType = -1;
@@ -344,7 +344,7 @@ namespace PriviRel.Core.API
             {
                 tmpPriceType = priceType.Value;
             }
-            param.Add("priceType", tmpPriceType.ToString() ?? "");
+            param.Add("priceType", tmpPriceType.ToString());
             // Adds versionCode only when MaterialVersion has been set.
             AddVersionCode(param);
             string urlParam = "?" + HttpUtil.UrlEncode(param);

@@ -28,9 +28,9 @@ namespace PriviRel.Core.API
                 bFistInstall = isFirstStart ? 1 : 0
             };
             // Only a true result enables uploads; a failed start leaves every later call a no-op.
-            bool x = SensorsSDK.StartSensors(info);
-            isStarted = x;
-            return x;
+            bool started = SensorsSDK.StartSensors(info);
+            isStarted = started;
+            return started;
 
         }
 

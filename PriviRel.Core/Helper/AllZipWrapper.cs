@@ -22,9 +22,7 @@ namespace PriviRel.Core.Helper
         public AllZipWrapper(string fileName)
         {
             FileName = fileName;
-            IZipWrapper fastZip = new FastZipWrapper(fileName);
-            IZipWrapper fastZip2 = new FastZipWrapper2(fileName);
-            zips = new IZipWrapper[] { fastZip, fastZip2 };
+            zips = new IZipWrapper[] { new FastZipWrapper(fileName), new FastZipWrapper2(fileName) };
             foreach (var zip in zips)
             {
                 // Events are re-raised with the inner wrapper as sender, not this instance.
@@ -92,7 +90,7 @@ namespace PriviRel.Core.Helper
         private SevenZipExtractor zip;
         private long total;
         private long done;
-        private bool uncompress;
+        private bool isCompressing;
 
         public FastZipWrapper2(string fileName)
         {

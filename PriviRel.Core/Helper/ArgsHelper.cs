@@ -106,21 +106,21 @@ namespace PriviRel.Core.Helper
         public static string GetCurrProjectVersion() 
         {
 
-            Version str = null;
+            Version projectVersion = null;
             // Version.cfg in the current working directory overrides the assembly version when it
             // exists and parses.
-            string ueFile = Path.Combine(Environment.CurrentDirectory, "Version.cfg");
-            if (ueFile.IsFileExist() && Version.TryParse(ueFile.ReadTextFromFile(), out Version version))
+            string versionFile = Path.Combine(Environment.CurrentDirectory, "Version.cfg");
+            if (versionFile.IsFileExist() && Version.TryParse(versionFile.ReadTextFromFile(), out Version version))
             {
-                str = version;
+                projectVersion = version;
             }
 
-            if (str == null)
+            if (projectVersion == null)
             {
-                str = System.Reflection.Assembly.GetExecutingAssembly().GetName().Version;
+                projectVersion = System.Reflection.Assembly.GetExecutingAssembly().GetName().Version;
             }
 
-            return str.ToString();
+            return projectVersion.ToString();
         }
 
 		public string ToFormatString()

@@ -31,7 +31,7 @@ namespace PriviRel.Core.Helper
         /// Set by CompressDirectory and cleared by ExtractArchive. While false, per-file progress is
         /// raised through Extracting. While true, it goes through Compressing.
         /// </summary>
-        private bool uncompress;
+        private bool isCompressing;
 
         public FastZipWrapper(string fileName)
         {
@@ -65,7 +65,7 @@ namespace PriviRel.Core.Helper
             // E.g. 3 of 8 files gives 37.5, and the byte cast makes it 37.
             var percentDone = (float)done / total * 100;
             Console.WriteLine("percentDone " + percentDone);
-            if (!uncompress)
+            if (!isCompressing)
             {
                 Extracting?.Invoke(this, new ProgressEventArgs((byte)percentDone, 100));
             }
@@ -83,7 +83,7 @@ namespace PriviRel.Core.Helper
         {
             try
             {
-                uncompress = false;
+                isCompressing = false;
                 done = 0;
                 ZipFile zipFile = new ZipFile(FileName);
                 // The file entry count comes from a separately opened ZipFile, closed before
@@ -103,7 +103,7 @@ namespace PriviRel.Core.Helper
 
         public void CompressDirectory(string folder, string fullPath)
         {
-            uncompress = true;
+            isCompressing = true;
             done = 0;
             DirectoryInfo dir = new DirectoryInfo(folder);
 

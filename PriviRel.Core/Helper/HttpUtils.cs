@@ -38,7 +38,7 @@ namespace PriviRel.Core.Helper
 
         /// <summary>
         /// Adds the check to the process-wide callback list. Each DoRequestStream call later
-        /// replaces the whole list with SetCertificatePolicy2, which applies the same rule.
+        /// replaces the whole list with ValidateServerCertificate, which applies the same rule.
         /// </summary>
         public static void SetCertificatePolicy()
         {
@@ -130,7 +130,7 @@ namespace PriviRel.Core.Helper
             {
                 // Assigning replaces every callback registered before, including the one added by
                 // the static constructor.
-                ServicePointManager.ServerCertificateValidationCallback = new RemoteCertificateValidationCallback(SetCertificatePolicy2);
+                ServicePointManager.ServerCertificateValidationCallback = new RemoteCertificateValidationCallback(ValidateServerCertificate);
                 var httpRequest = (HttpWebRequest)WebRequest.Create(uri);
                 // Each request opens its own connection.
                 httpRequest.KeepAlive = false;
@@ -261,15 +261,14 @@ namespace PriviRel.Core.Helper
             {
                 if (catchException)
                 {
-                    var p = param.DictToString();
-                    throw new Exception("请求失败", new Exception($"地址={uri},参数={p}", ex));
+                    throw new Exception("请求失败", new Exception($"地址={uri},参数={param.DictToString()}", ex));
                 }
             }
             return null;
         }
         #endregion
 
-        private static bool SetCertificatePolicy2(object sender, X509Certificate certificate, X509Chain chain, SslPolicyErrors sslPolicyErrors)
+        private static bool ValidateServerCertificate(object sender, X509Certificate certificate, X509Chain chain, SslPolicyErrors sslPolicyErrors)
         {
             return sslPolicyErrors == SslPolicyErrors.None;
         }

@@ -77,8 +77,7 @@ namespace PriviRel.Core.Helper
             {
                 win = Application.Current.MainWindow;
                 win.ShowInTaskbar = false;
-                IntPtr handle = new System.Windows.Interop.WindowInteropHelper(win).Handle;
-                hWnd = handle;
+                hWnd = new System.Windows.Interop.WindowInteropHelper(win).Handle;
                 SelfHwnd = hWnd;
             });
             try

@@ -24,9 +24,8 @@ namespace PriviRel.Core.ImageHelper
         /// </summary>
         public BitmapSource ReadImage(object src)
         {
-            if (src is T)
+            if (src is T value)
             {
-                T value = (T)src;
                 return ReadImageInner(value);
             }
             return null;

@@ -196,8 +196,7 @@ namespace PriviRel.Core.Models
             if (listres != null && listres.Count() > 0)
             {
 
-                Scene tmp = listres.First();
-                int index = config.ThreeDImportSceneList.IndexOf(tmp);
+                int index = config.ThreeDImportSceneList.IndexOf(listres.First());
 
                 // Replaced in place so the entry keeps its index, which Run stores as CurrentId.
                 config.ThreeDImportSceneList.RemoveAt(index);
@@ -340,8 +339,7 @@ namespace PriviRel.Core.Models
             var listres = config.ThreeDImportSceneList.Where(s => { return s.Id == Id && s.SavPath == SavPath; });
             if (listres != null && listres.Count() > 0)
             {
-                Scene tmp = listres.First();
-                index = config.ThreeDImportSceneList.IndexOf(tmp);
+                index = config.ThreeDImportSceneList.IndexOf(listres.First());
                 config.CurrentId = index;
                 config.OpenLevelName = LevelName;
             }

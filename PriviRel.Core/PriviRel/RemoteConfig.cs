@@ -202,7 +202,7 @@ namespace PriviRel
         {
             get
             {
-                if (_ENABLE_THIRD_STREAM_SETTING != null && _ENABLE_THIRD_STREAM_SETTING != null)
+                if (_ENABLE_THIRD_STREAM_SETTING != null)
                 {
                     return _ENABLE_THIRD_STREAM_SETTING.Value;
                 }
@@ -247,7 +247,7 @@ namespace PriviRel
         {
             get
             {
-                if (_ENABLE_ADVANCED_LETTER != null && _ENABLE_ADVANCED_LETTER != null)
+                if (_ENABLE_ADVANCED_LETTER != null)
                 {
                     return _ENABLE_ADVANCED_LETTER.Value;
                 }

@@ -45,7 +45,6 @@ namespace PriviRel.Core.ViewModels
                 IsShowCancel = prsmParam.GetValue<bool>(nameof(IsShowCancel));
                 NoticeMsg = prsmParam.GetValue<string>(nameof(NoticeMsg));
                 Title = prsmParam.GetValue<string>(nameof(Title));
-                Title = prsmParam.GetValue<string>(nameof(Title));
                 OKButtonName = prsmParam.GetValue<string>(nameof(OKButtonName));
                 CancelButtonName = prsmParam.GetValue<string>(nameof(CancelButtonName));
             };
