@@ -155,7 +155,7 @@ namespace PriviRel.Modules.UpgradeSystem.ViewModels
             public static IDialogService DialogService;
             public static IContainerExtension Container;
 
-            private static SoftUpdateResult CheckAppVersion2(bool showSoftNewestMsg = true)
+            private static SoftUpdateResult CheckAppVersion(bool showSoftNewestMsg = true)
             {
                 Version ver = null;
 
@@ -326,7 +326,7 @@ namespace PriviRel.Modules.UpgradeSystem.ViewModels
             }
             private static ConcurrentDictionary<string, BaseFileDownloader> downloaders = new ConcurrentDictionary<string, BaseFileDownloader>();
 
-            private static BaseFileDownloader GetOrCreate2(string uri, string localPath, out bool isNew)
+            private static BaseFileDownloader GetOrCreate(string uri, string localPath, out bool isNew)
             {
                 isNew = false;
 
@@ -356,14 +356,14 @@ namespace PriviRel.Modules.UpgradeSystem.ViewModels
 
                 if (setting != null)
                 {
-                    string updatePackability = "";
+                    string setupPath = "";
 
-                    if (string.IsNullOrEmpty(updatePackability))
+                    if (string.IsNullOrEmpty(setupPath))
                     {
-                        updatePackability = setting.SetupPath;
+                        setupPath = setting.SetupPath;
                     }
 
-                    var downloader = GetOrCreate2(appVersionInfo.detail.renewAddress, updatePackability, out bool isNew);
+                    var downloader = GetOrCreate(appVersionInfo.detail.renewAddress, setupPath, out bool isNew);
 
                     if (isNew && downloader != null)
                     {
@@ -425,28 +425,28 @@ namespace PriviRel.Modules.UpgradeSystem.ViewModels
                 UpdateSetting updateSetting = null;
                 updateSetting = UpdateSetting.Load();
 
-                var isNew = updateSetting != null;
+                var isLoaded = updateSetting != null;
 
-                Func<string> readSetupPath = () =>
+                Func<string> createSetupPath = () =>
                 {
                     var tmpFolder = System.IO.Path.Combine(System.IO.Path.GetTempPath(), "TmpSetup");
                     FileUtil.CreateFolderIfNotExist(tmpFolder);
                     return System.IO.Path.Combine(tmpFolder, Guid.NewGuid().ToString() + System.IO.Path.GetExtension(appVersionInfo.detail.renewAddress));
                 };
 
-                if (!isNew)
+                if (!isLoaded)
                 {
                     updateSetting = new UpdateSetting();
                 }
 
                 if (string.IsNullOrEmpty(updateSetting.SetupPath))
                 {
-                    updateSetting.SetupPath = readSetupPath();
+                    updateSetting.SetupPath = createSetupPath();
                 }
 
                 if (FileUtil.IsFileExist(updateSetting.SetupPath) && FileUtil.FileIsOpen(updateSetting.SetupPath))
                 {
-                    updateSetting.SetupPath = readSetupPath();
+                    updateSetting.SetupPath = createSetupPath();
                 }
 
                 updateSetting.Save();
@@ -467,7 +467,7 @@ namespace PriviRel.Modules.UpgradeSystem.ViewModels
             /// <returns></returns>
             public static Task<SoftUpdateResult> CheckAppVersionAsync(bool showSoftNewestMsg = true)
             {
-                return Task.Factory.StartNew(() => CheckAppVersion2(showSoftNewestMsg));
+                return Task.Factory.StartNew(() => CheckAppVersion(showSoftNewestMsg));
             }
 
             /// <summary>
@@ -539,9 +539,7 @@ namespace PriviRel.Modules.UpgradeSystem.ViewModels
             /// <returns></returns>
             public static bool IsAutoCheck()
             {
-                var setting = UpdateSetting.Load();
-
-                return setting?.AutoCheckUpdate ?? true;
+                return UpdateSetting.Load()?.AutoCheckUpdate ?? true;
             }
             /// <summary>
             /// 是否仅检查稳定版
@@ -549,9 +547,7 @@ namespace PriviRel.Modules.UpgradeSystem.ViewModels
             /// <returns></returns>
             public static bool IsStableCheck()
             {
-                var setting = UpdateSetting.Load();
-
-                return setting?.OnlyCheckStable ?? true;
+                return UpdateSetting.Load()?.OnlyCheckStable ?? true;
             }
             /// <summary>
             /// 是不是已经显示过了
