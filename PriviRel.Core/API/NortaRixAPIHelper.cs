@@ -95,7 +95,7 @@ namespace PriviRel.Core.API
         /// <summary>
         /// 创建HttpClient
         /// </summary>
-        private static HttpClient CreateHttpClient(TimeSpan? timeout = default(TimeSpan?), bool IsUseCookies = true)
+        private static HttpClient CreateHttpClient(TimeSpan? timeout = null, bool IsUseCookies = true)
         {
             HttpClient httpClient;
             // With cookies off, no cookie container is kept between requests from this client.
